@@ -1,0 +1,67 @@
+using System;
+using System.Runtime;
+using System.Windows.Forms;
+using Borland.Delphi;
+
+namespace Options
+{
+	[TUnitNameAttribute("Options")]
+	public class TOptions: Commons.TSettingsObject, IDisposable {
+		/// <summary>
+		/// These defaults apply when a value is missing from stored XML, because the serializer
+		/// runs this constructor before filling fields.
+		/// </summary>
+		public TOptions()
+		{
+			KnownNamespaceHash = new System.Collections.Hashtable();
+			ClassPrefix = "T";
+			Indent = 2;
+			AddPrefixDefault = true;
+			RemoveUnprefixedDefault = false;
+			PrefixUnitPath = "";
+			TypeListPath = "";
+			ItemInterfaceShortcut = Keys.None;
+			ItemImplementationShortcut = Keys.None;
+			ItemRemoveNonPrefixShortCut = Keys.None;
+			ItemFindNamespacesShortCut = Keys.None;
+		}
+		
+		/// <summary>
+		/// Guarded by Disposed_ so repeated calls clear the hash only once.
+		/// </summary>
+		public virtual void Dispose()
+		{
+			if (!Disposed_)
+				{
+				KnownNamespaceHash.Clear();
+				Disposed_ = true;
+			}
+		}
+		
+		/// <summary>
+		/// XmlIgnore fields are never saved or loaded and keep their constructor values after
+		/// LoadFrom or Clone.
+		/// </summary>
+		[System.Xml.Serialization.XmlIgnoreAttribute]
+		public string UnitPostfix;
+		[System.Xml.Serialization.XmlIgnoreAttribute]
+		public string UsesIndent;
+		public string ClassPrefix;
+		public int Indent;
+		public bool AddPrefixDefault;
+		public bool RemoveUnprefixedDefault;
+		public string PrefixUnitPath;
+		public string TypeListPath;
+		public Keys ItemInterfaceShortcut;
+		public Keys ItemImplementationShortcut;
+		public Keys ItemRemoveNonPrefixShortCut;
+		public Keys ItemFindNamespacesShortCut;
+		[System.Xml.Serialization.XmlIgnoreAttribute]
+		public System.Collections.Hashtable KnownNamespaceHash;
+		/// <summary>
+		/// Left at its default false; unlike the other options it is not set in the constructor.
+		/// </summary>
+		public bool TrayAreaInjector;
+		protected internal bool Disposed_;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Commons
+{
+    using System;
+
+    public abstract partial class TSettingsObject : System.ICloneable
+    {
+    }
+}

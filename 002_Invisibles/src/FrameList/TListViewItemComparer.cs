@@ -1,0 +1,8 @@
+namespace FrameList
+{
+    using System.Collections;
+
+    internal partial class TListViewItemComparer : System.Collections.IComparer
+    {
+    }
+}

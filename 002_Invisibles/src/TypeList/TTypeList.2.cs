@@ -1,0 +1,9 @@
+namespace TypeList
+{
+    using System;
+    using Commons;
+
+    public partial class TTypeList : Commons.TSettingsObject, IDisposable
+    {
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using Borland.Delphi;
+using Commons;
+
+//~ Unit TypeList
+
+namespace TypeList
+{
+	/// <summary>
+	/// XML-stored list of "type,assembly" entries with a lookup by upper-cased type name.
+	/// </summary>
+	[Borland.Delphi.TUnitNameAttribute("TypeList")]
+	public class TTypeList : TSettingsObject, System.IDisposable
+	{
+		/// <summary>
+		/// Not serialized; Hash rebuilds it from KnownTypes after loading.
+		/// </summary>
+		[XmlIgnore]
+		public Hashtable KnownTypeHash;
+		public ArrayList KnownTypes;
+		protected internal bool Disposed_;
+		private void Hash()
+		{
+			string[] Parts;
+			string AIn;
+			int C;
+			int I;
+			string Entry;
+			KnownTypeHash.Clear();
+			C = KnownTypes.Count - 1;
+			for (I = 0; I <= C; I += 1)
+			{
+				Entry = (string)(KnownTypes[I]);
+				// Each entry needs a comma, or Parts[1] throws. For "Foo,Bar" the key is "FOO".
+				Parts = Entry.Split(',');
+				AIn = (string)(KnownTypeHash[Parts[0].ToUpper()]);
+				if (AIn == null)
+				{
+					KnownTypeHash[Parts[0].ToUpper()] = Parts[1];
+				}
+				else
+				{
+					// A substring test, so an assembly whose name is inside one already listed is
+					// skipped.
+					if (AIn.ToUpper().IndexOf(Parts[1].ToUpper()) < 0)
+					{
+						// Newer assemblies go first, e.g. "B" then "A" gives "A,B".
+						KnownTypeHash[Parts[0].ToUpper()] = String.Concat(Parts[1], String.Concat(",", AIn));
+					};
+				};
+			};
+		}
+		//~ Function TTypeList.Load
+
+		public static TTypeList Load(System.Type Self, string Path)
+		{ 
+			TTypeList Result;
+			// An empty path or any load failure gives an empty list, never an exception.
+			if (Path == null || Path.Length == 0)
+			{
+				Result = new TTypeList();
+			}
+			else
+			{
+				try
+				{
+					Result = (TTypeList)(TSettingsObject.LoadFrom(typeof(TTypeList), Path));
+					Result.Hash();
+				}
+				catch (Exception)
+				{
+					Result = new TTypeList();
+				}
+			}
+			return Result;
+		}
+
+		// end.
+		//~ Constructor TTypeList.Create
+
+		public TTypeList() : base()
+		{
+			KnownTypeHash = new System.Collections.Hashtable();
+			KnownTypes = new System.Collections.ArrayList();
+		}
+
+		// end.
+		//~ Procedure TTypeList.Dispose
+
+		public virtual void Dispose()
+		{
+			if (!Disposed_)
+			{
+				KnownTypeHash.Clear();
+				KnownTypes.Clear();
+				Disposed_ = true;
+			};
+		}
+	}
+
+	// end.
+}

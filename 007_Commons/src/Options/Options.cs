@@ -1,0 +1,236 @@
+namespace Options
+{
+    using System;
+    using System.Collections;
+    using System.Runtime.InteropServices;
+    using System.Xml.Serialization;
+    
+    using Borland.Delphi;
+    
+    [Borland.Delphi.TUnitName("Options")]
+    [System.Xml.Serialization.XmlInclude(typeof(ProjectOptionsSets.TProjectOption))]
+    public partial class TReleaseProjectOption
+    {
+        public string Name;
+        public object Value;
+        /// <summary>
+        /// Holds TProjectOption items used as name/value tests; an empty list always matches.
+        /// </summary>
+        public ArrayList Conditions;
+
+        public TReleaseProjectOption()
+        {
+            this.Conditions = new System.Collections.ArrayList();
+        }
+
+        public void Free()
+        {
+            Borland.Delphi.TObjectHelper.Free(this);
+        }
+        
+        public Borland.Delphi.TClass ClassType()
+        {
+            return Borland.Delphi.TObjectHelper.ClassType(this);
+        }
+
+        [Borland.Delphi.TMethod(0x00000004)]
+        public static string ClassName(TReleaseProjectOption.MetaClass Self)
+        {
+            return Borland.Delphi.TObjectHelper.ClassName((Borland.Delphi.TClass)Self);
+        }
+        
+        [Borland.Delphi.TMethod(0x00000004)]
+        public static bool ClassNameIs(TReleaseProjectOption.MetaClass Self, [In] string Name)
+        {
+            return Borland.Delphi.TObjectHelper.ClassNameIs((Borland.Delphi.TClass)Self, Name);
+        }
+        
+        [Borland.Delphi.TMethod(0x00000004)]
+        public static Borland.Delphi.TClass ClassParent(TReleaseProjectOption.MetaClass Self)
+        {
+            return Borland.Delphi.TObjectHelper.ClassParent((Borland.Delphi.TClass)Self);
+        }
+        
+        [Borland.Delphi.TMethod(0x00000004)]
+        public static Type ClassInfo(TReleaseProjectOption.MetaClass Self)
+        {
+            return Borland.Delphi.TObjectHelper.ClassInfo((Borland.Delphi.TClass)Self);
+        }
+        
+        [Borland.Delphi.TMethod(0x00000004)]
+        public static bool InheritsFrom(TReleaseProjectOption.MetaClass Self, Borland.Delphi.TClass AClass)
+        {
+            return Borland.Delphi.TObjectHelper.InheritsFrom((Borland.Delphi.TClass)Self, AClass);
+        }
+        
+        [Borland.Delphi.TMethod(0x00000004)]
+        public static System.Reflection.MemberInfo MethodAddress(TReleaseProjectOption.MetaClass Self, [In] string AName)
+        {
+            return Borland.Delphi.TObjectHelper.MethodAddress((Borland.Delphi.TClass)Self, AName);
+        }
+        
+        [Borland.Delphi.TMethod(0x00000004)]
+        public static string MethodName(TReleaseProjectOption.MetaClass Self, System.Reflection.MemberInfo ACode)
+        {
+            return Borland.Delphi.TObjectHelper.MethodName((Borland.Delphi.TClass)Self, ACode);
+        }
+
+        public object FieldAddress([In] string AName)
+        {
+            return Borland.Delphi.TObjectHelper.FieldAddress(this, AName);
+        }
+        
+        public void Dispatch(ref object Message)
+        {
+            Borland.Delphi.TObjectHelper.Dispatch(this, ref Message);
+        }
+
+        #region Fields
+
+        #endregion
+        
+        #region Properties
+        #endregion
+        
+        #region Methods
+        #endregion
+        
+        static TReleaseProjectOption()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Options.Units.Options).TypeHandle);
+        }
+    }
+
+    
+    [Borland.Delphi.TUnitName("Options")]
+    [System.Xml.Serialization.XmlInclude(typeof(TReleaseProjectOption))]
+    public partial class TOptions : Commons.TSettingsObject
+    {
+        #region Fields
+        /// <summary>
+        /// Not serialized, so after loading it is only the empty table made by the constructor.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public System.Collections.Hashtable HashedIgnoreOptions;
+        public System.Collections.ArrayList IgnoreOptions;
+        public bool TrayAreaInjector;
+        public ArrayList ReleaseValues;
+        #endregion
+        
+        #region Properties
+        #endregion
+        
+        #region Methods
+        /// <summary>
+        /// Applies every release rule to the given set in place; conditions are checked against the
+        /// values as they were before any rule changed them.
+        /// </summary>
+        public void ModifyAsRelease(ProjectOptionsSets.TProjectOptionsSet OptionsSet)
+        {
+            TModifyAsReleaseFrame DelphiLocal;
+            // Keys are upper-cased names so lookups ignore case; two options whose names differ
+            // only by case make Add throw.
+            DelphiLocal.OptionsHash = new System.Collections.Hashtable();
+            System.Collections.Hashtable ChangedOptions = new System.Collections.Hashtable();
+            foreach (ProjectOptionsSets.TProjectOption Option in OptionsSet.Values)
+            {
+                DelphiLocal.OptionsHash.Add((object)(Option.Name.ToUpper()), (object)(Option.Value));
+            }
+
+            // Every rule is evaluated before any value is written, so one rule's result can't
+            // affect another rule's conditions.
+            foreach (TReleaseProjectOption ReleaseOption in this.ReleaseValues)
+            {
+                if (ConditionsMatch(ref DelphiLocal, ReleaseOption.Conditions))
+                {
+                    // Hashtable.Add throws if two matching rules target the same option name,
+                    // case-insensitively.
+                    ChangedOptions.Add((object)(ReleaseOption.Name.ToUpper()), (object)(ReleaseOption.Value));
+                }
+            }
+
+            // Only options already in the set are changed; a rule naming an absent option adds
+            // nothing.
+            foreach (ProjectOptionsSets.TProjectOption Option in OptionsSet.Values)
+            {
+                if (ChangedOptions.Contains((object)(Option.Name.ToUpper())))
+                {
+                    Option.Value = ChangedOptions[(object)(Option.Name.ToUpper())];
+                }
+            }
+
+            DelphiLocal.OptionsHash.Clear();
+            ChangedOptions.Clear();
+        }
+
+        #endregion
+        
+        public TOptions()
+        {
+            this.IgnoreOptions = new System.Collections.ArrayList();
+            this.ReleaseValues = new System.Collections.ArrayList();
+            this.HashedIgnoreOptions = new System.Collections.Hashtable();
+        }
+        
+        static TOptions()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Options.Units.Options).TypeHandle);
+        }
+
+        /// <summary>
+        /// A condition matches when the option exists, both values are null, or both are non-null
+        /// and their text is equal ignoring case, e.g. "True" matches "TRUE".
+        /// </summary>
+        private static bool ConditionMatch(ref TModifyAsReleaseFrame DelphiLocal, ProjectOptionsSets.TProjectOption Condition)
+        {
+            bool Result;
+            object Current;
+
+            if (DelphiLocal.OptionsHash.Contains((object)(Condition.Name.ToUpper())))
+            {
+                Current = DelphiLocal.OptionsHash[(object)(Condition.Name.ToUpper())];
+                if (((Current == null) && (Condition.Value == null)))
+                {
+                    Result = true;
+                }
+                else if (((Current != null) ^ (Condition.Value != null)))
+                {
+                    Result = false;
+                }
+                else
+                {
+                    // Comparison is of ToString text, so 1 and "1" are considered equal.
+                    Result = (System.String.Compare(Current.ToString(), Condition.Value.ToString(), true) == 0);
+                }
+            }
+            else
+            {
+                // A condition on an option the set doesn't have never matches.
+                Result = false;
+            }
+
+            return Result;
+        }
+        
+        /// <summary>
+        /// Logical AND over all conditions, stopping at the first failure; the result starts true
+        /// so an empty list matches.
+        /// </summary>
+        private static bool ConditionsMatch(ref TModifyAsReleaseFrame DelphiLocal, System.Collections.ArrayList Conditions)
+        {
+            bool Result;
+            int Ix;
+            Result = true;
+            for (Ix = 0; Ix <= Conditions.Count - 1; Ix++)
+            {
+                Result = ConditionMatch(ref DelphiLocal, (ProjectOptionsSets.TProjectOption)(Conditions[Ix]));
+                if (!Result)
+                {
+                    break;
+                }
+            }
+
+            return Result;
+        }
+    }
+}
