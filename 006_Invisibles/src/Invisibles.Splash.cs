@@ -5,9 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Timers;
 using Borland.Delphi;
-using Borland.Delphi.Dialogs;
 using Borland.Delphi.Units;
-using Borland.Delphi.Classes;
 namespace Invisibles
 { 
 	/// <summary>

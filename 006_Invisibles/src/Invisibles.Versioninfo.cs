@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Borland.Delphi;
 using Borland.Delphi.Units;
-using Borland.Delphi.Classes;
 namespace Invisibles
 { 
 	/// <summary>

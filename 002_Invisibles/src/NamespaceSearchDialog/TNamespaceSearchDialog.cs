@@ -3,7 +3,6 @@ using Borland.Delphi;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Borland.Delphi.Classes;
 using Options;
 using Visibles;
 using TypeList;
@@ -14,8 +13,6 @@ using FrameList;
 using System.ComponentModel;
 using System.Text.RegularExpressions;
 using System.IO;
-using Borland.Delphi.Units;
-using Borland.Delphi.System;
 [Borland.Delphi.TUnitName("NamespaceSearchDialog")]
 public class TNamespaceSearchDialog : System.Windows.Forms.Form {
   private Container Components = null;
@@ -337,7 +334,7 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     this.InitializeComponent();
     this.Text = Application.ProductName;
     #region ApplicationSts
-    this.ApplicationSts = TApplicationSts.Load(TApplicationSts.j.ab);
+    this.ApplicationSts = TApplicationSts.Load(typeof(TApplicationSts));
     this.Size = this.ApplicationSts.MainFormSize;
     this.TextTarget.Text = this.ApplicationSts.Target;
     this.UpDownErrorN.Value = this.ApplicationSts.ErrorN;
@@ -352,14 +349,14 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     }
     #endregion
     #region Options
-    this.Options = TOptions.Load(TOptions.k.ac);
+    this.Options = TOptions.Load(typeof(TOptions));
     // Both buttons start disabled; TextTarget_TextChanged enables them once the target text is
     // non-blank.
     this.BtnSearch.Enabled = false;
     this.BtnRefine.Enabled = false;
     #endregion
     #region KnownType
-    this.TypeList = TTypeList.Load(TTypeList.h.z, this.Options.TypeListPath);
+    this.TypeList = TTypeList.Load(typeof(TTypeList), this.Options.TypeListPath);
     #endregion
     #region Target File
     this.TargetFilePath = Path.GetTempFileName();
@@ -610,18 +607,14 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     int EnumIdx;
     ListViewItem Item;
     StringReader SR;
-    string Line, NamespaceName, CoName;
+    string Line, NamespaceName;
     string[] CoNames;
 
     SR = new StringReader (this.Run(ExeName, Pars));
     Line = SR.ReadLine();
-    if(Line != null)
-      do{
-        // Output is read one line ahead, so a line is only processed when a line follows it. The
-        // last output line is therefore never added to the list.
-        CoName = SR.ReadLine();
-        if(CoName != null) {
-          // The hash is looked up by the upper-cased matched name, so lookup is case-insensitive.
+    while(Line != null) {
+          // Every output line is processed, the last one too. The hash is looked up by the
+          // upper-cased matched name, so lookup is case-insensitive.
           // Lines with no entry are skipped, and an entry holding several comma-separated
           // namespaces adds one row per namespace.
           NamespaceName = this.TypeList.KnownTypeHash[Line.ToUpper()] as string;
@@ -633,9 +626,8 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
               Item.SubItems.Add(NamespaceName);
             }
           }
-        }
-        Line = CoName;
-      }while (Line != null);
+        Line = SR.ReadLine();
+    }
   }
   //
   // ページを追加

@@ -13,26 +13,6 @@ public static class ExceptionHandler {
 namespace Invisibles {
   using Invisibles.Units;
 
-  [Borland.Delphi.TUnitName("Invisibles.ExceptionHandler")]
-  public partial class TDefaultErrorDialog : Form {
-
-  public TDefaultErrorDialog(Exception E) {
-
-    // The dialog is pushed back at construction; ShowDialog later brings it up modally.
-    SendToBack();
-
-    MessageTxt.Text = E.Message;
-    ExceptionTypeLbl.Text = E.GetType().Name;
-    ExceptionDump.Text = E.StackTrace;
-    Text = "Unhandled " + ExceptionTypeLbl.Text;
-    textBox1.Text = "This unhandled exception was caught by TExceptionHandler. " + "" +
-      "Accepted: The program will continue." + "" +
-      "Exit Now: The program will terminate now." + "" +
-      "Exit on Error property is set to true so this dialog will not let you continue." + "" +
-      "";
-  }
-  }
-
   [
     System.Drawing.ToolboxBitmapAttribute(typeof(TExceptionHandler), "TExceptionHandler.bmp"),
     Borland.Delphi.TUnitName("Invisibles.ExceptionHandler")

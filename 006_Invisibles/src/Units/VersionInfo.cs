@@ -39,10 +39,4 @@ public static class VersionInfo {
 namespace Invisibles {
   using Invisibles.Units;
 
-  [
-    System.Drawing.ToolboxBitmap(typeof(TVersionInfo), "TVersionInfo.bmp"),
-    Borland.Delphi.TUnitName("Invisibles.VersionInfo")
-  ]
-    public class TVersionInfo : System.ComponentModel.Component {
-  }
 }

@@ -1,8 +1,0 @@
-namespace Commons
-{
-    using System;
-
-    public abstract partial class TSettingsObject : System.ICloneable
-    {
-    }
-}

@@ -1,8 +1,0 @@
-namespace FrameList
-{
-    using System.Collections;
-
-    internal partial class TListViewItemComparer : System.Collections.IComparer
-    {
-    }
-}

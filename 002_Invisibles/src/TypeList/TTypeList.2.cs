@@ -1,9 +1,0 @@
-namespace TypeList
-{
-    using System;
-    using Commons;
-
-    public partial class TTypeList : Commons.TSettingsObject, IDisposable
-    {
-    }
-}
