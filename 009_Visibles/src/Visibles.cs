@@ -227,9 +227,9 @@ namespace Visibles
             System.Drawing.StringFormat Fmt = CreateStringFormat();
             if (Enabled)
             {
-                // GetNearestColor maps the color to one the device can show before the brush is
-                // made; the brush is disposed straight after drawing.
-                System.Drawing.Brush Brush = new System.Drawing.SolidBrush(e.Graphics.GetNearestColor(ForeColor));
+                // The colours are used as they are (mono's GetNearestColor answers transparent
+                // black); the brush is disposed straight after drawing.
+                System.Drawing.Brush Brush = new System.Drawing.SolidBrush(ForeColor);
                 e.Graphics.DrawString(Text, Font, Brush, ClientRectangle, Fmt);
                 Brush.Dispose();
             }
@@ -238,7 +238,7 @@ namespace Visibles
             {
                 // A disabled label is drawn in the engraved style based on the back color, and
                 // ForeColor is ignored.
-                System.Windows.Forms.ControlPaint.DrawStringDisabled(e.Graphics, Text, Font, e.Graphics.GetNearestColor(BackColor), ClientRectangle, Fmt);
+                System.Windows.Forms.ControlPaint.DrawStringDisabled(e.Graphics, Text, Font, BackColor, ClientRectangle, Fmt);
             }
 
             Fmt.Dispose();

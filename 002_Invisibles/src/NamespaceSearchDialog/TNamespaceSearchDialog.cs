@@ -501,7 +501,8 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
   private void ItemDeleteLines_Click(object sender, System.EventArgs e){
     ListViewItem Item;
     ListView List = (this.TabControl.SelectedTab.Controls[0] as TFrameList).ListResults;
-    foreach (object EnumItm in List.SelectedItems){
+    // A copy is walked: on mono the live collection skips the row after each one removed.
+    foreach (object EnumItm in new System.Collections.ArrayList(List.SelectedItems)){
       Item = EnumItm as ListViewItem;
       Item.Remove();
     }
@@ -514,7 +515,7 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     // The namespace comes from the second column of the one selected row, and matching ignores
     // case.
     string Namespace = List.SelectedItems[0].SubItems[1].Text;
-    foreach (object EnumItm in List.Items){
+    foreach (object EnumItm in new System.Collections.ArrayList(List.Items)){
       Item = EnumItm as ListViewItem;
       if(String.Compare (Item.SubItems[1].Text, Namespace, true) == 0)
         Item.Remove();

@@ -13,7 +13,7 @@ namespace TypeList
 	/// XML-stored list of "type,assembly" entries with a lookup by upper-cased type name.
 	/// </summary>
 	[Borland.Delphi.TUnitNameAttribute("TypeList")]
-	public class TTypeList : TSettingsObject, System.IDisposable
+	public partial class TTypeList : TSettingsObject, System.IDisposable
 	{
 		/// <summary>
 		/// Not serialized; Hash rebuilds it from KnownTypes after loading.

@@ -1,0 +1,95 @@
+// Short example of the 006_Invisibles library. Prints the version info of FILE (default: this
+// program), then runs the steps named on the command line in order:
+//   splash | fade          TSplash opened and closed, without and with FadingInterval
+//   box | dialog | onerror the next paint of the window fails; TExceptionHandler reports it with
+//                          SimpleMessageBox, the default error dialog, or an OnError handler
+//   quit                   closes the example (else it stays open)
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Invisibles;
+
+static class InvisiblesExample
+{
+    static string[] Steps;
+    static Form Window;
+    static TExceptionHandler Handler;
+    static string Failing;
+
+    [STAThread]
+    static void Main(string[] Args)
+    {
+        bool Named = Args.Length > 0 && File.Exists(Args[0]);
+        string FileName = Named ? Args[0] : Application.ExecutablePath;
+        Index = Named ? 0 : -1;
+        TVersionInfo Info = new TVersionInfo();
+        Info.FileName = FileName;
+        Console.WriteLine("TVersionInfo {0}: ProductName={1} FileVersion={2} ({3}.{4}.{5}.{6}) CompanyName={7} FileDescription={8}",
+            Info.FileName, Info.ProductName, Info.FileVersion, Info.MajorVersion, Info.MinorVersion, Info.Release, Info.Build,
+            Info.CompanyName, Info.FileDescription);
+
+        Steps = Args;
+        Handler = new TExceptionHandler();
+        // Runs after the handler's own report, so the next step waits for its dialog to close.
+        Application.ThreadException += delegate { Next(); };
+        Window = new Form();
+        Window.Text = "006_Invisibles example";
+        Window.Paint += delegate
+        {
+            string Name = Failing;
+            Failing = null;
+            if (Name != null)
+                throw new InvalidOperationException("Example failure (" + Name + ")");
+        };
+        Window.Shown += delegate { Next(); };
+        Application.Run(Window);
+    }
+
+    static int Index;
+
+    static void Next()
+    {
+        Window.BeginInvoke((MethodInvoker)Step);
+    }
+
+    static void Step()
+    {
+        if (++Index >= Steps.Length)
+            return;
+        string Name = Steps[Index];
+        Console.WriteLine("step " + Name);
+        if (Name == "splash" || Name == "fade")
+        {
+            Form SplashForm = new Form();
+            SplashForm.Text = "Splash";
+            SplashForm.Controls.Add(new Label { Text = "Loading...", Dock = DockStyle.Fill });
+            TSplash Splash = new TSplash(SplashForm);
+            Splash.FadingInterval = Name == "fade" ? 50 : 0;
+            Splash.Open();
+            Thread.Sleep(1500);
+            Console.WriteLine("splash visible={0} opacity={1:0.0}", SplashForm.Visible, SplashForm.Opacity);
+            Splash.Close();
+            Thread.Sleep(Name == "fade" ? 1500 : 200);
+            Console.WriteLine("splash closed={0}", SplashForm.IsDisposed || !SplashForm.Visible);
+        }
+        else if (Name == "box" || Name == "dialog" || Name == "onerror")
+        {
+            Handler.SimpleMessageBox = Name == "box";
+            if (Name == "onerror")
+                Handler.OnError += Reported;
+            Failing = Name;
+            Window.Invalidate();
+            return;
+        }
+        else if (Name == "quit")
+            Window.Close();
+        Next();
+    }
+
+    static void Reported(object Sender, UnhandledExceptionEventArgs e)
+    {
+        Console.WriteLine("OnError: " + ((ThreadExceptionEventArgs)e.ExceptionObject).Exception.Message);
+        Handler.OnError -= Reported;
+    }
+}
