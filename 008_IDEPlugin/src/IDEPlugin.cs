@@ -548,7 +548,7 @@ namespace IDEPlugin {
 		public TIDEPlugin() : base()
 		{
 			InitializeComponent();
-			Options = TOptions.Load(TOptions.OptionsMetaclass.n);
+			Options = TOptions.Load(typeof(TOptions));
 			MainMenuService = ((Borland.Studio.ToolsAPI.IOTAMainMenuService)(BorlandIDE.GetService(typeof(Borland.Studio.ToolsAPI.IOTAMainMenuService))));
 			// The parent item sits after the item named "HTMLTidySubmenuItem", and the two
 			// commands are its children. The menu item names must match those removed at shutdown.
