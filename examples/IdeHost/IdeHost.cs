@@ -2,7 +2,7 @@
 // the IDE stand-ins (stubs/Borland.Studio.ToolsAPI, stubs/TrayAreaInjector). It loads the plug-in
 // assembly by path and calls its IDERegister as the IDE does, opens the project and the source file
 // asked for, runs the steps in order and prints tool messages, menu item changes and tray panels.
-//   IdeHost PLUGIN.dll [--project FILE [--personality NAME] [--option NAME=VALUE]...]
+//   IdeHost PLUGIN.dll [--env NAME=VALUE]... [--project FILE [--personality NAME] [--option NAME=VALUE]...]
 //                      [--source FILE [--select FIRST:LAST]] STEP...
 //   STEP: menu:ITEMNAME | idle | notify:CODE | compile | save | rename:FILE | close | shutdown
 // At the end the source buffer is written back to its file.
@@ -20,7 +20,8 @@ static class IdeHost
     static TProject Project;
     static TModule Module;
     static int Errors, MessagesShown;
-    static string WizardsShown;
+    static string WizardsShown, OptionsShown;
+    static bool ModifiedShown;
     static HashSet<TMenuItem> BuiltIn = new HashSet<TMenuItem>(BorlandIDE.MainMenu.Items);
     static Dictionary<TMenuItem, string> ItemsShown = new Dictionary<TMenuItem, string>();
 
@@ -28,7 +29,7 @@ static class IdeHost
     static int Main(string[] Args)
     {
         string Source = null, Select = null, ProjectFile = null, Personality = OTAIDEPersonalities.sDelphiPersonality;
-        List<string> Options = new List<string>(), Steps = new List<string>();
+        List<string> Options = new List<string>(), Environment = new List<string>(), Steps = new List<string>();
         for (int I = 1; I < Args.Length; I++)
             switch (Args[I])
             {
@@ -37,8 +38,11 @@ static class IdeHost
                 case "--project": ProjectFile = Args[++I]; break;
                 case "--personality": Personality = Args[++I]; break;
                 case "--option": Options.Add(Args[++I]); break;
+                case "--env": Environment.Add(Args[++I]); break;
                 default: Steps.Add(Args[I]); break;
             }
+        foreach (string Option in Environment)
+            BorlandIDE.Service.EnvironmentOptions.SetOptionValue(Option.Split('=')[0], Value(Option.Split('=')[1]));
         Run("register " + Args[0], () => Assembly.LoadFrom(Path.GetFullPath(Args[0])).GetType("IDEPlugin.TIDEPlugin", true).GetMethod("IDERegister").Invoke(null, null));
         if (ProjectFile != null)
         {
@@ -134,6 +138,13 @@ static class IdeHost
             if (!Items.ContainsKey(Item))
                 Console.WriteLine("  menu: " + Item.Name + " removed");
         ItemsShown = Items;
+        TOTAOptions Environment = (TOTAOptions)BorlandIDE.Service.EnvironmentOptions;
+        string Options = string.Join(", ", Environment.GetOptionNames().Select(Name => Name + "=" + Environment.GetOptionValue(Name)));
+        if (Options != OptionsShown)
+            Console.WriteLine("  environment options: " + Options);
+        OptionsShown = Options;
+        if (Module != null && Module.SourceEditor.Modified != ModifiedShown)
+            Console.WriteLine("  editor: " + ((ModifiedShown = Module.SourceEditor.Modified) ? "modified" : "saved"));
         string Wizards = string.Join(", ", BorlandIDE.Wizards.Wizards.Values.Select(Wizard => Wizard.IDString));
         if (Wizards != WizardsShown)
             Console.WriteLine("  wizards: " + ((WizardsShown = Wizards) == "" ? "none" : Wizards));

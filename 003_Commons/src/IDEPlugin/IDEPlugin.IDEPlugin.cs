@@ -118,6 +118,18 @@ namespace IDEPlugin
         TrayAreaUpdate(MenuItemCheck.Checked);
       }
     }
+    private void AfterCompileHandler(object Sender, AfterCompileEventArgs Args)
+    {
+      // The other half of the dynamic mode: checking that an active project change turned off comes
+      // back on once the project is compiled.
+      if (MenuItemDynamicEnabled.Checked && !MenuItemCheck.Checked)
+      {
+        MenuItemCheck.Checked = true;
+        IOTAEnvironmentOptions EnvironmentOptions = OTAService.EnvironmentOptions;
+        EnvironmentOptions.SetOptionValue("EditorOptionsErrorInsight", true);
+        TrayAreaUpdate(MenuItemCheck.Checked);
+      }
+    }
     private void OnMenuExecutedDynamicEnabled(object Sender, EventArgs Args)
     {
       MenuItemDynamicEnabled.Checked = !MenuItemDynamicEnabled.Checked;
@@ -220,6 +232,28 @@ namespace IDEPlugin
       ShortCut &= Keys.KeyCode;
       Result |= Convert.ToInt32(ShortCut);
       return Result;
+    }
+    /// <summary>
+    /// Shows the checking state in a panel of the IDE's tray when the options' TrayAreaInjector is
+    /// set; the panel is added on the first call that shows it. The tray itself is taken on the
+    /// first call in any case, as shutdown removes the panel (-1: none) from it.
+    /// </summary>
+    private void TrayAreaUpdate(bool Checked)
+    {
+      string Text;
+      if (TrayArea == null)
+        TrayArea = new TrayAreaInjector.TrayAreaClass();
+      if (Options.TrayAreaInjector)
+      {
+        if (Checked)
+          Text = "Error Insight: On";
+        else
+          Text = "Error Insight: Off";
+        if (TrayAreaPanel == -1)
+          TrayAreaPanel = TrayArea.AddPanel(Text);
+        else
+          TrayArea.SetPanelText(TrayAreaPanel, Text);
+      }
     }
     static TIDEPlugin()
     {

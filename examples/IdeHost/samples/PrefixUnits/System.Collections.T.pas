@@ -1,0 +1,10 @@
+unit System.Collections.T;
+
+interface
+
+type
+  TArrayList = System.Collections.ArrayList;
+
+implementation
+
+end.

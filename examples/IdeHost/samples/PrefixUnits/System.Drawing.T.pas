@@ -1,0 +1,10 @@
+unit System.Drawing.T;
+
+interface
+
+type
+  TColor = System.Drawing.Color;
+
+implementation
+
+end.

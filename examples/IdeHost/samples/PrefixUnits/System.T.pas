@@ -1,0 +1,10 @@
+unit System.T;
+
+interface
+
+type
+  TObject = System.Object;
+
+implementation
+
+end.

@@ -1,0 +1,10 @@
+unit System.Windows.Forms.T;
+
+interface
+
+type
+  TTimer = System.Windows.Forms.Timer;
+
+implementation
+
+end.

@@ -1,0 +1,10 @@
+unit System.Xml.T;
+
+interface
+
+type
+  TXmlDocument = System.Xml.XmlDocument;
+
+implementation
+
+end.
