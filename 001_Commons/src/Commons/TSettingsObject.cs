@@ -30,7 +30,7 @@ namespace Commons
 			// The serializer is built once from the runtime class and cached, so later saves reuse
 			// it; LoadFrom also fills this field with the serializer it used.
 			if (Equals(Serializer, null))
-				Serializer = new System.Xml.Serialization.XmlSerializer(ClassInfo(Borland.Delphi.Units.System.__nef0726f7190bd53527b35cfc(this) as ClassRef));
+				Serializer = new System.Xml.Serialization.XmlSerializer(ClassInfo(TObjectHelper.ClassType(this) as ClassRef));
 			Serializer.Serialize(Stream, this);
 		}
 		
@@ -67,7 +67,7 @@ namespace Commons
 			}
 		}
 		
-		[TMethodAttribute(CallingConvention.Register)]
+		[TMethodAttribute(4u)]
 		public static object LoadFrom(ClassRef Self, System.IO.Stream Stream)
 		{
 			object result;
@@ -81,7 +81,7 @@ namespace Commons
 			return result;
 		}
 		
-		[TMethodAttribute(CallingConvention.Register)]
+		[TMethodAttribute(4u)]
 		public static object LoadFrom(ClassRef Self, [In] string FileName)
 		{
 			object result;
@@ -97,7 +97,7 @@ namespace Commons
 			return result;
 		}
 		
-		[TMethodAttribute(CallingConvention.Register)]
+		[TMethodAttribute(4u)]
 		public static object LoadFrom(ClassRef Self, System.Xml.XmlDocument Node)
 		{
 			object result;
@@ -108,7 +108,7 @@ namespace Commons
 			return result;
 		}
 		
-		[TMethodAttribute(CallingConvention.Register)]
+		[TMethodAttribute(4u)]
 		public static object LoadFrom(ClassRef Self, System.Xml.XmlNode Node)
 		{
 			object result;
@@ -143,5 +143,31 @@ namespace Commons
 		}
 		
 		internal System.Xml.Serialization.XmlSerializer Serializer;
+		
+		/// <summary>
+		/// The class reference (metaclass) of TSettingsObject. A subclass declares its own nested
+		/// ClassRef, derived from its parent's, that holds the subclass and has its own Instance;
+		/// TObjectHelper.ClassType gives that one for an object of the subclass.
+		/// </summary>
+		[CLSCompliantAttribute(false)]
+		public class ClassRef: Borland.Delphi.__AliasType {
+			public static ClassRef Instance = new ClassRef();
+			
+			public ClassRef()
+			{
+				FInstanceTypeHandle = typeof(TSettingsObject).TypeHandle;
+			}
+		}
+		
+		[TMethodAttribute(4u)]
+		public static Type ClassInfo(ClassRef Self)
+		{
+			return TObjectHelper.ClassInfo(Self);
+		}
+		
+		public void Free()
+		{
+			TObjectHelper.Free(this);
+		}
 	}
 }

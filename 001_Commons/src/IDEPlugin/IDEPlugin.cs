@@ -70,8 +70,8 @@ namespace IDEPlugin
 		public TIDEPlugin()
 		{
 			InitializeComponent();
-			Options = global::Options.TOptions.Load(global::Options.TOptions.c.r);
-			TypeList = global::TypeList.TTypeList.Load(global::TypeList.TTypeList.d.s, Options.TypeListPath);
+			Options = global::Options.TOptions.Load(global::Options.TOptions.ClassRef.Instance);
+			TypeList = global::TypeList.TTypeList.Load(global::TypeList.TTypeList.ClassRef.Instance, Options.TypeListPath);
 			HashProjects = new System.Collections.Hashtable();
 			MainMenuService = (Borland.Studio.ToolsAPI.IOTAMainMenuService)Borland.Studio.ToolsAPI.BorlandIDE.GetService(typeof(Borland.Studio.ToolsAPI.IOTAMainMenuService));
 			MenuItemUses = MainMenuService.AddMenuItem("HTMLTidySubmenuItem", Borland.Studio.ToolsAPI.OTAMenuItemLocation.otamlAfter, "PUsesItem", "Uses Reformat");
@@ -412,6 +412,68 @@ namespace IDEPlugin
 		}
 		#endregion
 
+		#region AdjustSelection
+		/// <summary>
+		/// Reformats the uses clause on the selected lines, widened to whole lines, in the buffer;
+		/// Interface adds the System prefix unit. Failures go to the message view.
+		/// </summary>
+		private void AdjustSelection(bool AddT, bool RemoveNonT, bool Interface)
+		{
+			Borland.Studio.ToolsAPI.IOTASourceEditor SourceEditor = null;
+			Borland.Studio.ToolsAPI.IOTAEditView View = null;
+			TPersonality Personality;
+			if (!CanGetSelectedText(ref SourceEditor, ref View))
+				return;
+			Personality.AddT = AddT;
+			Personality.RemoveNonT = RemoveNonT;
+			Personality.AddSystemT = Interface;
+			try
+			{
+				Borland.Studio.ToolsAPI.OTACharPos Start = SourceEditor.BlockStart;
+				Borland.Studio.ToolsAPI.OTACharPos After = SourceEditor.BlockAfter;
+				// A selection ending inside a line takes that whole line.
+				Start.CharIndex = 0;
+				if (After.CharIndex > 0)
+				{
+					After.CharIndex = 0;
+					After.Line++;
+				}
+				int StartPos = View.CharPosToPos(Start);
+				int EndPos = View.CharPosToPos(After);
+				System.String SelectedText = ReadText(SourceEditor, StartPos, EndPos);
+				ReformatUses(this, ref Personality, ref SelectedText);
+				Borland.Studio.ToolsAPI.IOTAFileWriter Writer = SourceEditor.CreateWriter();
+				Writer.CopyTo(StartPos);
+				Writer.DeleteTo(EndPos);
+				Writer.Insert(SelectedText);
+				Writer.Close();
+				SourceEditor.MarkModified();
+			}
+			catch (System.Exception)
+			{
+				ShowToolMessage("Unable to reformat the selected text");
+			}
+			SourceEditor.Show();
+		}
+
+		/// <summary>
+		/// The buffer's text from StartPos up to EndPos (UTF-8 byte offsets).
+		/// </summary>
+		private static System.String ReadText(Borland.Studio.ToolsAPI.IOTASourceEditor SourceEditor, int StartPos, int EndPos)
+		{
+			Borland.Studio.ToolsAPI.IOTAFileReader Reader = SourceEditor.CreateReader();
+			try
+			{
+				Reader.Read(StartPos, 0);
+				return System.Text.Encoding.UTF8.GetString(Reader.Read(EndPos - StartPos, 0));
+			}
+			finally
+			{
+				Reader.Close();
+			}
+		}
+		#endregion
+
 		#region IDEShutdownHandler
 		private void IDEShutdownHandler(System.Object Sender, System.EventArgs Args)
 		{
@@ -465,6 +527,59 @@ namespace IDEPlugin
 			OTAProjectSync(ModuleServices.ActiveProject);
 		}
 		#endregion
+		#region OTAProjectSync
+		/// <summary>
+		/// Follows the active project (or none): its Closed and Renamed events are hooked once, the
+		/// menu is enabled only for the Delphi personalities, the items follow the loaded options
+		/// and type list, and after the first idle the tray shows the state.
+		/// </summary>
+		private void OTAProjectSync(Borland.Studio.ToolsAPI.IOTAProject AProject)
+		{
+			Project = AProject;
+			if (Project != null && !HashProjects.ContainsKey(Project))
+			{
+				HashProjects.Add(Project, Project.FileName);
+				Project.Closed += new EventHandler(this.ProjectClosedHandler);
+				Project.Renamed += new EventHandler(this.ProjectRenamedHandler);
+			}
+			MenuItemUses.Enabled = Project != null && (Project.Personality == Borland.Studio.ToolsAPI.OTAIDEPersonalities.sDelphiPersonality || Project.Personality == Borland.Studio.ToolsAPI.OTAIDEPersonalities.sDelphiDotNetPersonality);
+			MenuItemTOption.Enabled = Options.KnownNamespaceHash.Count > 0;
+			MenuItemFindNamespaces.Enabled = TypeList.KnownTypeHash.Count > 0;
+			// Prefix insertion stays checked only while known namespaces exist.
+			if (MenuItemTOption.Checked && !MenuItemTOption.Enabled)
+				OnMenuExecutedTOption(this, System.EventArgs.Empty);
+			else if (Idled)
+				TrayAreaUpdate(MenuItemTOption.Checked && MenuItemUses.Enabled, Project != null ? Project.Personality : "");
+		}
+		#endregion
+		#region TrayAreaUpdate
+		/// <summary>
+		/// Shows prefixing on or off and the personality in two tray panels when the options ask
+		/// for them (a panel index of -1 means not created), and removes them otherwise.
+		/// </summary>
+		private void TrayAreaUpdate(bool Prefixing, System.String Personality)
+		{
+			System.String Text = Prefixing ? "Prefix Units: On" : "Prefix Units: Off";
+			if (TrayArea == null)
+				TrayArea = new TrayAreaInjector.TrayAreaClass();
+			if (!Options.TrayAreaInjector)
+			{
+				TrayArea.RemovePanel(TrayAreaPanel);
+				TrayArea.RemovePanel(TrayAreaPersonalityPanel);
+				TrayAreaPanel = -1;
+				TrayAreaPersonalityPanel = -1;
+				return;
+			}
+			if (TrayAreaPanel == -1)
+				TrayAreaPanel = TrayArea.AddPanel(Text);
+			else
+				TrayArea.SetPanelText(TrayAreaPanel, Text);
+			if (TrayAreaPersonalityPanel == -1)
+				TrayAreaPersonalityPanel = TrayArea.AddPanel(Personality);
+			else
+				TrayArea.SetPanelText(TrayAreaPersonalityPanel, Personality);
+		}
+		#endregion
 		#region FileNotificationHandler
 		private void FileNotificationHandler(System.Object Sender, Borland.Studio.ToolsAPI.FileNotificationEventArgs Args)
 		{
@@ -516,6 +631,28 @@ namespace IDEPlugin
 			MenuItemRemoveNonTOption.Checked = !MenuItemRemoveNonTOption.Checked;
 		}
 
+		/// <summary>
+		/// Opens the namespaces dialog on the selected type name.
+		/// </summary>
+		private void OnMenuExecutedFindNamespaces(System.Object Sender, System.EventArgs Args)
+		{
+			Borland.Studio.ToolsAPI.IOTASourceEditor SourceEditor = null;
+			Borland.Studio.ToolsAPI.IOTAEditView View = null;
+			if (CanGetSelectedText(ref SourceEditor, ref View))
+			{
+				global::NamespacesDialog.TNamespacesDialog Dialog = new global::NamespacesDialog.TNamespacesDialog(TypeList);
+				try
+				{
+					Dialog.TypeName = ReadText(SourceEditor, View.CharPosToPos(SourceEditor.BlockStart), View.CharPosToPos(SourceEditor.BlockAfter)).Trim();
+					Dialog.ShowDialog();
+				}
+				finally
+				{
+					Dialog.Dispose();
+				}
+			}
+		}
+
 		private void OnMenuExecutedReload(System.Object Sender, System.EventArgs Args)
 		{
 			System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
@@ -525,8 +662,8 @@ namespace IDEPlugin
 				// point to the freed instances.
 				TypeList.Free();
 				Options.Free();
-				Options = global::Options.TOptions.Load(global::Options.TOptions.c.r);
-				TypeList = global::TypeList.TTypeList.Load(global::TypeList.TTypeList.d.s, Options.TypeListPath);
+				Options = global::Options.TOptions.Load(global::Options.TOptions.ClassRef.Instance);
+				TypeList = global::TypeList.TTypeList.Load(global::TypeList.TTypeList.ClassRef.Instance, Options.TypeListPath);
 				OTAProjectSync(ModuleServices.ActiveProject);
 			}
 			finally

@@ -63,5 +63,41 @@ namespace Options
 		/// </summary>
 		public bool TrayAreaInjector;
 		protected internal bool Disposed_;
+		
+		[CLSCompliantAttribute(false)]
+		public new class ClassRef: Commons.TSettingsObject.ClassRef {
+			public static new ClassRef Instance = new ClassRef();
+			
+			public ClassRef()
+			{
+				FInstanceTypeHandle = typeof(TOptions).TypeHandle;
+			}
+		}
+		
+		/// <summary>
+		/// Loads the options file next to the plug-in assembly (the defaults when there is none)
+		/// and fills the XmlIgnore fields from it: the indent, the prefix unit postfix and the
+		/// upper-case namespaces that have a prefix unit "Namespace.Prefix.pas" in PrefixUnitPath.
+		/// </summary>
+		[TMethodAttribute(4u)]
+		public static TOptions Load(ClassRef Self)
+		{
+			TOptions Result;
+			string FileName = System.IO.Path.ChangeExtension(typeof(TOptions).Assembly.Location, ".xml");
+			
+			if (System.IO.File.Exists(FileName))
+				Result = LoadFrom(Self, FileName) as TOptions;
+			else
+				Result = Self.__CreateInstance() as TOptions;
+			Result.UsesIndent = new string(' ', Result.Indent);
+			Result.UnitPostfix = "." + Result.ClassPrefix;
+			if (Result.PrefixUnitPath != "" && System.IO.Directory.Exists(Result.PrefixUnitPath))
+				foreach (string UnitFile in System.IO.Directory.GetFiles(Result.PrefixUnitPath, "*" + Result.UnitPostfix + ".pas")) {
+					string Namespace = System.IO.Path.GetFileNameWithoutExtension(UnitFile);
+					Namespace = Namespace.Substring(0, Namespace.Length - Result.UnitPostfix.Length);
+					Result.KnownNamespaceHash[Namespace.ToUpper()] = Namespace;
+				}
+			return Result;
+		}
 	}
 }

@@ -59,5 +59,33 @@ namespace TypeList
 		public System.Collections.Hashtable KnownTypeHash;
 		public System.Collections.ArrayList KnownTypes;
 		protected internal bool Disposed_;
+		
+		[CLSCompliantAttribute(false)]
+		public new class ClassRef: Commons.TSettingsObject.ClassRef {
+			public static new ClassRef Instance = new ClassRef();
+			
+			public ClassRef()
+			{
+				FInstanceTypeHandle = typeof(TTypeList).TypeHandle;
+			}
+		}
+		
+		/// <summary>
+		/// Loads the type list file and hashes it; an empty path, or a file that cannot be read,
+		/// gives an empty list.
+		/// </summary>
+		[TMethodAttribute(4u)]
+		public static TTypeList Load(ClassRef Self, string Path)
+		{
+			TTypeList Result;
+			
+			try {
+				Result = LoadFrom(Self, Path) as TTypeList;
+				Result.Hash();
+			} catch (Exception) {
+				Result = Self.__CreateInstance() as TTypeList;
+			}
+			return Result;
+		}
 	}
 }

@@ -12,8 +12,8 @@ namespace Commons.Utils {
 		/// Releases the COM object when one is held and always nulls the caller's reference; for
 		/// null it returns 0.
 		/// </summary>
-		[TMethodAttribute(CallingConvention.StdCall)]
-		public static int ReleaseComObject(TClass Self, ref object Ref)
+		[TMethodAttribute(36u)]
+		public static int ReleaseComObject(Type Self, ref object Ref)
 		{
 			int result;
 			if (Ref != null) {
