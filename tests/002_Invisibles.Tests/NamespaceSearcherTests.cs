@@ -134,6 +134,7 @@ public class NamespaceSearcherTests : IDisposable
         Dialog.Dispose();
         using (TNamespaceSearchDialog Next = new TNamespaceSearchDialog())
         {
+            Next.Show();
             Assert.Equal(new System.Drawing.Size(640, 480), Next.Size);
             Assert.Equal(3, ((NumericUpDown)typeof(TNamespaceSearchDialog).GetField("UpDownErrorN", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Next)).Value);
             Assert.True(((RadioButton)typeof(TNamespaceSearchDialog).GetField("RadioEnd", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Next)).Checked);

@@ -335,7 +335,6 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     this.Text = Application.ProductName;
     #region ApplicationSts
     this.ApplicationSts = TApplicationSts.Load(typeof(TApplicationSts));
-    this.Size = this.ApplicationSts.MainFormSize;
     this.TextTarget.Text = this.ApplicationSts.Target;
     this.UpDownErrorN.Value = this.ApplicationSts.ErrorN;
     this.RadioBegin.Checked = this.ApplicationSts.Begin;
@@ -378,6 +377,14 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     #endregion
   }
   #endregion
+  /// <summary>
+  /// The kept window size is set once the form has scaled itself to its font, so that it stays as
+  /// kept.
+  /// </summary>
+  protected override void OnLoad(EventArgs e) {
+    base.OnLoad(e);
+    this.Size = this.ApplicationSts.MainFormSize;
+  }
   #region Event Handler
   /// <summary>
   /// AutoCheck is off, so clicking a checked option clears it and the user can leave both options

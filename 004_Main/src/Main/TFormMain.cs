@@ -1325,7 +1325,7 @@ namespace Main
 			}
 			else
 			{
-				TempAux.TypeList = TypeList.TTypeList.Load(StoreFolderPath);
+				TempAux.TypeList = TypeList.TTypeList.Load(typeof(TypeList.TTypeList), StoreFolderPath);
 			}
 			int aInt, idx;
 			string tempStatusText = this.StatusBarAssemblies.Text;
@@ -1374,17 +1374,25 @@ namespace Main
 			FormOptions = new TFormOptions();
 			Options = FormOptions.Options;
 			ApplicationSts = TApplicationSts.Load();
-			Size = ApplicationSts.MainFormSize;
-			// Only the heights are restored from the saved state. The widths follow the docking
-			// layout.
-			PanelAssemblies.Size = new Size(PanelAssemblies.Size.Width, ApplicationSts.PanelHeights.Assemblies);
-			PanelNamespaces.Size = new Size(PanelNamespaces.Size.Width, ApplicationSts.PanelHeights.Namespaces);
 			Names = new Hashtable();
 			INames = new Hashtable();
 			Namespaces = new Hashtable();
 			StatusBarAssemblies.Text = "No assembly loaded";
 			ItemNamespacesSave.Enabled = false;
 			ItemNamesSave.Enabled = false;
+		}
+
+		/// <summary>
+		/// The saved sizes are set once the form has scaled itself to its font, so that they are kept as saved.
+		/// </summary>
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			Size = ApplicationSts.MainFormSize;
+			// Only the heights are restored from the saved state. The widths follow the docking
+			// layout.
+			PanelAssemblies.Size = new Size(PanelAssemblies.Size.Width, ApplicationSts.PanelHeights.Assemblies);
+			PanelNamespaces.Size = new Size(PanelNamespaces.Size.Width, ApplicationSts.PanelHeights.Namespaces);
 		}
 
 		/// <summary>
