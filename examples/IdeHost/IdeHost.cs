@@ -20,7 +20,7 @@ static class IdeHost
     static TProject Project;
     static TModule Module;
     static int Errors, MessagesShown;
-    static string WizardsShown, OptionsShown;
+    static string WizardsShown, OptionsShown, ProjectOptionsShown;
     static bool ModifiedShown;
     static HashSet<TMenuItem> BuiltIn = new HashSet<TMenuItem>(BorlandIDE.MainMenu.Items);
     static Dictionary<TMenuItem, string> ItemsShown = new Dictionary<TMenuItem, string>();
@@ -143,6 +143,9 @@ static class IdeHost
         if (Options != OptionsShown)
             Console.WriteLine("  environment options: " + Options);
         OptionsShown = Options;
+        string ProjectOptions = Project == null ? null : string.Join(", ", Project.Options.GetOptionNames().Select(Name => Name + "=" + Project.Options.GetOptionValue(Name)));
+        if (ProjectOptions != ProjectOptionsShown && (ProjectOptionsShown = ProjectOptions) != null)
+            Console.WriteLine("  project options: " + ProjectOptions);
         if (Module != null && Module.SourceEditor.Modified != ModifiedShown)
             Console.WriteLine("  editor: " + ((ModifiedShown = Module.SourceEditor.Modified) ? "modified" : "saved"));
         string Wizards = string.Join(", ", BorlandIDE.Wizards.Wizards.Values.Select(Wizard => Wizard.IDString));

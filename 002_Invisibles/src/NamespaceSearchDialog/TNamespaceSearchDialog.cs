@@ -116,7 +116,7 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     this.BtnRefine.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
     this.BtnRefine.Location = new System.Drawing.Point(428, 26);
     this.BtnRefine.Name = "BtnRefine";
-    this.BtnRefine.Size = new System.Drawing.Size(75, 20);
+    this.BtnRefine.Size = new System.Drawing.Size(75, 22);
     this.BtnRefine.TabIndex = 7;
     this.BtnRefine.Text = "&Refine";
     this.BtnRefine.Click += new EventHandler(this.BtnRefine_Click);
@@ -129,7 +129,7 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     this.BtnSearch.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
     this.BtnSearch.Location = new System.Drawing.Point(428, 4);
     this.BtnSearch.Name = "BtnSearch";
-    this.BtnSearch.Size = new System.Drawing.Size(75, 20);
+    this.BtnSearch.Size = new System.Drawing.Size(75, 22);
     this.BtnSearch.TabIndex = 6;
     this.BtnSearch.Text = "&Search";
     this.BtnSearch.Click += new EventHandler(this.BtnSearch_Click);

@@ -21,6 +21,22 @@ namespace Commons
         
         #endregion
         
+        /// <summary>
+        /// The class reference of TSettingsObject and of its descendants that declare none: it holds
+        /// the class it stands for, so LoadFrom builds that class.
+        /// </summary>
+        public class MetaClass : Borland.Delphi.__AliasType
+        {
+            public MetaClass() : this(typeof(TSettingsObject))
+            {
+            }
+            
+            public MetaClass(Type AClass)
+            {
+                this.FInstanceTypeHandle = AClass.TypeHandle;
+            }
+        }
+        
         #region Methods
         /// <summary>
         /// Writes this object as XML to the caller's stream; the stream is left open and its
@@ -233,6 +249,20 @@ namespace Commons
         {
             Type Result = typeof(TSettingsObject.MetaClass);
             return Result;
+        }
+    }
+}
+
+namespace Commons.Units
+{
+    /// <summary>
+    /// The Settings unit; its initialization runs the runtime's System unit first.
+    /// </summary>
+    public sealed class Settings
+    {
+        static Settings()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Borland.Delphi.Units.System).TypeHandle);
         }
     }
 }

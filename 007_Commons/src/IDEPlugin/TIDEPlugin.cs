@@ -141,6 +141,31 @@ namespace IDEPlugin
             MessageService.ShowMessageView(null);
         }
 
+        /// <summary>
+        /// Shows the set name and the personality in two panels of the IDE's status area, made on
+        /// first use; the status area is only there from the first idle on, and the panels only when
+        /// the options ask for the tray area injector.
+        /// </summary>
+        private void TrayAreaUpdate(string SetName, string Personality)
+        {
+            if (Idled)
+            {
+                if (TrayArea == null)
+                    TrayArea = new TrayAreaClass();
+                if (Options.TrayAreaInjector)
+                {
+                    if (TrayAreaPanel == -1)
+                        TrayAreaPanel = TrayArea.AddPanel(SetName);
+                    else
+                        TrayArea.SetPanelText(TrayAreaPanel, SetName);
+                    if (TrayAreaPersonalityPanel == -1)
+                        TrayAreaPersonalityPanel = TrayArea.AddPanel(Personality);
+                    else
+                        TrayArea.SetPanelText(TrayAreaPersonalityPanel, Personality);
+                }
+            }
+        }
+
         private void OTAProjectSync(IOTAProject AProject, TSetsDialog SetsDialog)
         {
             // A new project is taken up when either side is null or the file names differ,

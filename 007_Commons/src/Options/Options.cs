@@ -18,6 +18,14 @@ namespace Options
         /// </summary>
         public ArrayList Conditions;
 
+        public class MetaClass : Borland.Delphi.__AliasType
+        {
+            public MetaClass()
+            {
+                this.FInstanceTypeHandle = typeof(TReleaseProjectOption).TypeHandle;
+            }
+        }
+
         public TReleaseProjectOption()
         {
             this.Conditions = new System.Collections.ArrayList();
@@ -108,7 +116,7 @@ namespace Options
     {
         #region Fields
         /// <summary>
-        /// Not serialized, so after loading it is only the empty table made by the constructor.
+        /// Not serialized: Load fills it from IgnoreOptions, keyed by upper-cased name.
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
         public System.Collections.Hashtable HashedIgnoreOptions;
@@ -161,6 +169,29 @@ namespace Options
 
             DelphiLocal.OptionsHash.Clear();
             ChangedOptions.Clear();
+        }
+
+        /// <summary>
+        /// The plug-in's options, kept next to its assembly as its path with the extension changed
+        /// to .xml; no file, or one that cannot be read, gives the defaults.
+        /// </summary>
+        public static TOptions Load(System.Type Self)
+        {
+            TOptions Result;
+            try
+            {
+                Result = (TOptions)LoadFrom(new Commons.TSettingsObject.MetaClass(Self), System.IO.Path.ChangeExtension(Self.Assembly.Location, ".xml"));
+            }
+            catch (System.Exception)
+            {
+                Result = new TOptions();
+            }
+            foreach (string Name in Result.IgnoreOptions)
+            {
+                Result.HashedIgnoreOptions[(object)(Name.ToUpper())] = (object)(Name);
+            }
+
+            return Result;
         }
 
         #endregion
@@ -231,6 +262,22 @@ namespace Options
             }
 
             return Result;
+        }
+    }
+}
+
+namespace Options.Units
+{
+    /// <summary>
+    /// The Options unit; its initialization runs the units it uses first.
+    /// </summary>
+    public sealed class Options
+    {
+        static Options()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Borland.Delphi.Units.System).TypeHandle);
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Commons.Units.Settings).TypeHandle);
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ProjectOptionsSets.Units.ProjectOptionsSets).TypeHandle);
         }
     }
 }

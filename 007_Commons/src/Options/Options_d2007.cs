@@ -13,7 +13,7 @@ namespace Options
     /// reference.
     /// </summary>
     [StructLayout(LayoutKind.Auto)]
-    internal struct TOptionsHashHolder
+    internal struct TModifyAsReleaseFrame
     {
         public Hashtable OptionsHash;
     }

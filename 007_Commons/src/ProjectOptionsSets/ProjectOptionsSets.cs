@@ -15,6 +15,14 @@ namespace ProjectOptionsSets
         public object Value;
         #endregion
     
+        public class MetaClass : Borland.Delphi.__AliasType
+        {
+            public MetaClass()
+            {
+                this.FInstanceTypeHandle = typeof(TProjectOption).TypeHandle;
+            }
+        }
+
         #region Properties
         #endregion
         
@@ -106,6 +114,14 @@ namespace ProjectOptionsSets
         /// </summary>
         public ArrayList Values;
         #endregion
+
+        public class MetaClass : Borland.Delphi.__AliasType
+        {
+            public MetaClass()
+            {
+                this.FInstanceTypeHandle = typeof(TProjectOptionsSet).TypeHandle;
+            }
+        }
     
         #region Properties
         #endregion
@@ -203,7 +219,7 @@ namespace ProjectOptionsSets
     
     [Borland.Delphi.TUnitName("ProjectOptionsSets")]
     [System.Xml.Serialization.XmlInclude(typeof(TProjectOptionsSet))]
-    public class TProjectOptionsSets : Commons.TSettingsObject
+    public partial class TProjectOptionsSets : Commons.TSettingsObject
     {
         /// <summary>
         /// Name of the set last used; empty when none has been used yet.
@@ -224,6 +240,21 @@ namespace ProjectOptionsSets
         static TProjectOptionsSets()
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ProjectOptionsSets.Units.ProjectOptionsSets).TypeHandle);
+        }
+    }
+}
+
+namespace ProjectOptionsSets.Units
+{
+    /// <summary>
+    /// The ProjectOptionsSets unit; its initialization runs the units it uses first.
+    /// </summary>
+    public sealed class ProjectOptionsSets
+    {
+        static ProjectOptionsSets()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Borland.Delphi.Units.System).TypeHandle);
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Commons.Units.Settings).TypeHandle);
         }
     }
 }

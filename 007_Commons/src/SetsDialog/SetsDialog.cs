@@ -34,6 +34,7 @@ namespace SetsDialog
 		private Button BtnNewDebugRelease;
 		private static Size Size_1 = new Size(0, 0);
 		private static Point Location_1 = new Point(0, 0);
+		private static bool Scaled_1 = false;
 		
 		private string FProjectPath;
 		
@@ -48,6 +49,41 @@ namespace SetsDialog
 		private TProjectOptionsSets OptionsSets;
 		
 		private TProjectOptionsSet CurrentSet;
+		
+		public TSetsDialog(string AProjectPath, IOTAProjectOptions AOTAOptions, TSetsDialogMessageEvent ASetsDialogMessage, TOptions AOptions)
+		{
+			InitializeComponent();
+			// The first dialog of the session opens in the middle of the screen, later ones where
+			// the last one was left.
+			if (Size_1.IsEmpty)
+			{
+				Size_1 = this.Size;
+				Location_1 = new Point((Screen.PrimaryScreen.WorkingArea.Width - Size_1.Width) / 2, (Screen.PrimaryScreen.WorkingArea.Height - Size_1.Height) / 2);
+			}
+			this.Size = Size_1;
+			this.Location = Location_1;
+			this.Load += new EventHandler(this.TSetsDialog_Load);
+			ProjectPath = AProjectPath;
+			FOTAOptions = AOTAOptions;
+			FSetsDialogMessage = ASetsDialogMessage;
+			Options = AOptions;
+			CurrentSet = ReadCurrentSet();
+			// Without project options (no open project, or only a rename to do) there are no sets
+			// to read or make.
+			OptionsSets = new TProjectOptionsSets();
+			if (FOTAOptions != null && File.Exists(ProjectSetsPath(FProjectPath)))
+			{
+				OptionsSets = (TProjectOptionsSets)TProjectOptionsSets.LoadFrom(new Commons.TSettingsObject.MetaClass(typeof(TProjectOptionsSets)), ProjectSetsPath(FProjectPath));
+			}
+			Panel1.Enabled = FOTAOptions != null;
+			for (int I = 0, stop = OptionsSets.Item.Count - 1; I <= stop; I++)
+			{
+				ComboSetsNames.Items.Add(((TProjectOptionsSet)OptionsSets.Item[I]).Name);
+			}
+			FCurrentSetName = OptionsSets.LastActivated;
+			ComboSetsNames.Text = FCurrentSetName;
+			EnableBtns();
+		}
 		
 		private void InitializeComponent()
 		{
@@ -85,7 +121,7 @@ namespace SetsDialog
 			this.BtnNewDebugRelease.FlatStyle = FlatStyle.Flat;
 			this.BtnNewDebugRelease.Location = new Point(311, 36);
 			this.BtnNewDebugRelease.Name = "BtnNewDebugRelease";
-			this.BtnNewDebugRelease.Size = new Size(118, 21);
+			this.BtnNewDebugRelease.Size = new Size(118, 22);
 			this.BtnNewDebugRelease.TabIndex = 5;
 			this.BtnNewDebugRelease.Text = "New Debug/Release";
 			this.BtnNewDebugRelease.Visible = false;
@@ -95,7 +131,7 @@ namespace SetsDialog
 			this.BtnDelete.FlatStyle = FlatStyle.Flat;
 			this.BtnDelete.Location = new Point(311, 36);
 			this.BtnDelete.Name = "BtnDelete";
-			this.BtnDelete.Size = new Size(71, 21);
+			this.BtnDelete.Size = new Size(71, 22);
 			this.BtnDelete.TabIndex = 7;
 			this.BtnDelete.Text = "&Delete";
 			this.BtnDelete.Click += new EventHandler(this.BtnDelete_Click);
@@ -120,7 +156,7 @@ namespace SetsDialog
 			this.BtnNew.FlatStyle = FlatStyle.Flat;
 			this.BtnNew.Location = new Point(236, 36);
 			this.BtnNew.Name = "BtnNew";
-			this.BtnNew.Size = new Size(71, 21);
+			this.BtnNew.Size = new Size(71, 22);
 			this.BtnNew.TabIndex = 4;
 			this.BtnNew.Text = "&New";
 			this.BtnNew.Click += new EventHandler(this.BtnNew_Click);
@@ -223,6 +259,9 @@ namespace SetsDialog
 			Cursor.Current = Cursors.WaitCursor;
 			try
 			{
+				// A typed name selects nothing in the combo: the set deleted is the one named, as
+				// EnableBtns has it.
+				ComboSetsNames.SelectedIndex = ComboSetsNames.Items.IndexOf(ComboSetsNames.Text.Trim());
 				// Combo indices are used directly as indices into OptionsSets.Item, so both lists
 				// must stay in the same order; BtnNew appends to each, keeping them aligned.
 				if (string.Compare(((TProjectOptionsSet)OptionsSets.Item[ComboSetsNames.SelectedIndex]).Name, OptionsSets.LastActivated, true) == 0)
@@ -245,6 +284,113 @@ namespace SetsDialog
 			{
 				Cursor.Current = Cursors.Default;
 			}
+		}
+		
+		private void TSetsDialog_Load(Object sender, EventArgs e)
+		{
+			// The form is scaled to its font as it loads; a size kept from a dialog shown before
+			// is scaled already, so it is put back.
+			if (Scaled_1)
+			{
+				this.Size = Size_1;
+			}
+			Scaled_1 = true;
+		}
+		
+		private void BtnNewDebugRelease_Click(Object sender, EventArgs e)
+		{
+			Cursor.Current = Cursors.WaitCursor;
+			try
+			{
+				// Both sets start from the current options; the release set is then changed by the
+				// options' release rules. Each is read anew, so the two share no option objects.
+				var Debug = ReadCurrentSet();
+				Debug.Name = "Debug";
+				var Release = ReadCurrentSet();
+				Release.Name = "Release";
+				Options.ModifyAsRelease(Release);
+				OptionsSets.Item.Add(Debug);
+				OptionsSets.Item.Add(Release);
+				OptionsSets.StoreTo(ProjectSetsPath(FProjectPath));
+				ComboSetsNames.SelectedIndex = ComboSetsNames.Items.Add(Debug.Name);
+				ComboSetsNames.Items.Add(Release.Name);
+				EnableBtns();
+			}
+			finally
+			{
+				Cursor.Current = Cursors.Default;
+			}
+		}
+		
+		private void BtnActivate_Click(Object sender, EventArgs e)
+		{
+			Cursor.Current = Cursors.WaitCursor;
+			try
+			{
+				// The set named in the combo gives its values to the project options; the plug-in
+				// saves the project once the dialog has closed with OK.
+				var OptionsSet = (TProjectOptionsSet)OptionsSets.Item[ComboSetsNames.Items.IndexOf(ComboSetsNames.Text.Trim())];
+				foreach (TProjectOption Option in OptionsSet.Values)
+				{
+					FOTAOptions.SetOptionValue(Option.Name, Option.Value);
+				}
+				OptionsSets.LastActivated = OptionsSet.Name;
+				FCurrentSetName = OptionsSet.Name;
+				OptionsSets.StoreTo(ProjectSetsPath(FProjectPath));
+			}
+			finally
+			{
+				Cursor.Current = Cursors.Default;
+			}
+		}
+		
+		/// <summary>
+		/// Brings the last activated set in step with the project's options as they are saved.
+		/// </summary>
+		public void Syncronize()
+		{
+			for (int I = 0, stop = OptionsSets.Item.Count - 1; I <= stop; I++)
+			{
+				if (string.Compare(((TProjectOptionsSet)OptionsSets.Item[I]).Name, OptionsSets.LastActivated, true) == 0)
+				{
+					((TProjectOptionsSet)OptionsSets.Item[I]).Values = CurrentSet.Values;
+					OptionsSets.StoreTo(ProjectSetsPath(FProjectPath));
+				}
+			}
+		}
+		
+		/// <summary>
+		/// The project was renamed from AOldPath to ProjectPath: its sets file follows it.
+		/// </summary>
+		public void Rename(string AOldPath)
+		{
+			if (string.Compare(ProjectSetsPath(AOldPath), ProjectSetsPath(FProjectPath), true) != 0 && File.Exists(ProjectSetsPath(AOldPath)))
+			{
+				File.Move(ProjectSetsPath(AOldPath), ProjectSetsPath(FProjectPath));
+			}
+		}
+		
+		/// <summary>
+		/// The project's options as they are now, without those the options say to ignore; empty
+		/// without project options.
+		/// </summary>
+		private TProjectOptionsSet ReadCurrentSet()
+		{
+			var Result = new TProjectOptionsSet();
+			if (FOTAOptions != null)
+			{
+				foreach (string Name in FOTAOptions.GetOptionNames())
+				{
+					if (!Options.HashedIgnoreOptions.Contains(Name.ToUpper()))
+					{
+						var Option = new TProjectOption();
+						Option.Name = Name;
+						Option.Value = FOTAOptions.GetOptionValue(Name);
+						Result.Values.Add(Option);
+					}
+				}
+			}
+			return Result;
 		}
 		
 		private void ComboSetsNames_TextChanged(Object sender, EventArgs e)
@@ -341,7 +487,7 @@ namespace SetsDialog
 	
 	
 	[TUnitName("SetsDialog")]
-	public class TSetsDialogMessageEventArgs : EventArgs
+	public partial class TSetsDialogMessageEventArgs : EventArgs
 	{
 		
 		public string Message;
@@ -363,7 +509,7 @@ namespace Commons.Utils
 	{
 		
 		[TMethod(36)]
-		public static int ReleaseComObject(__na21253d601aa31a4612b438b Self, ref object Ref)
+		public static int ReleaseComObject(ref object Ref)
 		{
 			int Result;
 			// A null reference returns 0 without calling Marshal; otherwise the caller's reference
