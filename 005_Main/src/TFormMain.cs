@@ -320,7 +320,6 @@ namespace Main{
 		this.FormConfirm = new Confirm.TFormConfirm();
 		this.PathTable = new Hashtable();
 		this.ApplicationSts = global::Options.TApplicationSts.Load(global::Options.TApplicationSts.ClassRef.Instance); 
-		this.Size = this.ApplicationSts.MainFormSize;
 		this.Options = global::Options.TOptions.Load(global::Options.TOptions.ClassRef.Instance); 
 		this.CheckAppDataClear.Enabled = this.Options.AppDataClear;
 		this.TextFilters.Text = this.Options.Filters;
@@ -333,6 +332,14 @@ namespace Main{
 		}
 		else if((CmdArgs != null?CmdArgs.Length:0)>1)
 			TryOpen(CmdArgs[1], false);
+	}
+	/// <summary>
+	/// The kept window size is set once the form has scaled itself to its font, so that it stays as kept.
+	/// </summary>
+	protected override void OnLoad(EventArgs e)
+	{
+		base.OnLoad(e);
+		this.Size = this.ApplicationSts.MainFormSize;
 	}
 	private void ItemOpenProject_Activate(object sender, System.EventArgs e)
 	{
@@ -642,11 +649,8 @@ namespace Main{
 					DirectoriesSubCleaned[DirectoriesSubIndex] = DirectoriesSub[DirectoriesSubIndex].Replace(" ", "");
 				}
 				for(DirectoriesSubIndex = 0; DirectoriesSubIndex <= (DirectoriesSub!=null?DirectoriesSub.Length:0)-1; DirectoriesSubIndex = DirectoriesSubIndex + 1){
-					// Searches only from DirectoryRoot.Length backwards, so the match is against
-					// the space-stripped root prefix plus the separator. Example: root "C:\A"
-					// (length 4) and sub "C:\A\My Proj" cleaned to "C:\A\MyProj" look for Target
-					// ending at index 4 or earlier.
-					if(DirectoriesSubCleaned[DirectoriesSubIndex].LastIndexOf(Target, DirectoryRoot.Length) >= 0){
+					// The sub folder's name without spaces must start with Target: "My Proj" for MyProj.
+					if(System.IO.Path.GetFileName(DirectoriesSubCleaned[DirectoriesSubIndex]).StartsWith(Target)){
 						result = DirectoriesSub[DirectoriesSubIndex];
 						break;
 					}
