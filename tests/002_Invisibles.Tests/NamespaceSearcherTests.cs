@@ -7,34 +7,27 @@ using System.Windows.Forms;
 using NamespaceSearchDialog;
 using Xunit;
 
-// The dialog is built the way its Main builds it: options next to the executable (the test host's
-// here) name the type list; agrep.exe is found on the PATH.
-public class NamespaceSearcherTests : IDisposable
+// The dialog is built the way its Main builds it: options next to the executable (this test
+// exe, run as a child process by Child.Delegated) name the type list; agrep.exe is found on the PATH.
+public class NamespaceSearcherTests
 {
-    readonly string Dir = Path.Combine(Path.GetTempPath(), "ns" + Guid.NewGuid().ToString("N"));
-    readonly string OptionsPath = Path.ChangeExtension(Application.ExecutablePath, ".xml");
-    readonly TNamespaceSearchDialog Dialog;
+    TNamespaceSearchDialog Dialog;
 
-    public NamespaceSearcherTests()
+    void Start()
     {
+        string Dir = Path.Combine(Path.GetTempPath(), "ns" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Dir);
         Process.Start("ln", "-sf /usr/bin/agrep " + Path.Combine(Dir, "agrep.exe")).WaitForExit();
         Environment.SetEnvironmentVariable("PATH", Dir + ":" + Environment.GetEnvironmentVariable("PATH"));
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Dir, "data"));
         string[] Types = { "ArrayList,System.Collections", "TArrayList,System.Collections", "Hashtable,System.Collections",
             "Timer,System.Timers", "Timer,System.Threading,@", "Form,System.Windows.Forms,@" };
         File.WriteAllText(Path.Combine(Dir, "types.xml"),
             "<TTypeList xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xmlns:xsd='http://www.w3.org/2001/XMLSchema'><KnownTypes>"
             + string.Concat(Types.Select(T => "<anyType xsi:type='xsd:string'>" + T + "</anyType>")) + "</KnownTypes></TTypeList>");
-        File.WriteAllText(OptionsPath, "<TOptions><TypeListPath>" + Path.Combine(Dir, "types.xml") + "</TypeListPath></TOptions>");
+        File.WriteAllText(Child.OptionsPath, "<TOptions><TypeListPath>" + Path.Combine(Dir, "types.xml") + "</TypeListPath></TOptions>");
         Dialog = new TNamespaceSearchDialog();
         Dialog.Show();
-    }
-
-    public void Dispose()
-    {
-        Dialog.Dispose();
-        File.Delete(OptionsPath);
-        Directory.Delete(Dir, true);
     }
 
     T Get<T>(string Name) { return (T)typeof(TNamespaceSearchDialog).GetField(Name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Dialog); }
@@ -54,6 +47,8 @@ public class NamespaceSearcherTests : IDisposable
     [Fact]
     public void SearchListsMatchesWithErrorsAnchorsAndEveryNamespace()
     {
+        if (Child.Delegated(GetType())) return;
+        Start();
         Search("arrylist", 1);
         Assert.Equal("ArrayList/System.Collections;TArrayList/System.Collections", Rows(Page(0)));
         // A single match is the last line agrep prints.
@@ -74,6 +69,8 @@ public class NamespaceSearcherTests : IDisposable
     [Fact]
     public void RefineSearchesTheSelectedRowsOnANewTab()
     {
+        if (Child.Delegated(GetType())) return;
+        Start();
         Search("list", 0);
         Page(0).Items[1].Selected = true;
         Get<TextBox>("TextTarget").Text = "tarr";
@@ -85,6 +82,8 @@ public class NamespaceSearcherTests : IDisposable
     [Fact]
     public void ContextMenuDeletesAndCopies()
     {
+        if (Child.Delegated(GetType())) return;
+        Start();
         Search("t", 0);
         ListView List = Page(0);
         Call("ContextMenu_Popup");
@@ -114,6 +113,8 @@ public class NamespaceSearcherTests : IDisposable
     [Fact]
     public void ColumnClickSortsTheRows()
     {
+        if (Child.Delegated(GetType())) return;
+        Start();
         Search("t", 0);
         ListView List = Page(0);
         typeof(FrameList.TFrameList).GetMethod("ListResults_ColumnClick", BindingFlags.Instance | BindingFlags.NonPublic)
@@ -128,6 +129,8 @@ public class NamespaceSearcherTests : IDisposable
     [Fact]
     public void StateIsKeptAcrossRunsAndTheFirstArgumentSetsTheTarget()
     {
+        if (Child.Delegated(GetType())) return;
+        Start();
         Get<NumericUpDown>("UpDownErrorN").Value = 3;
         Get<RadioButton>("RadioEnd").Checked = true;
         Dialog.Size = new System.Drawing.Size(640, 480);
