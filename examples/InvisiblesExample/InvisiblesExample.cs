@@ -1,7 +1,7 @@
 // Short example of the 006_Invisibles library. Prints the version info of FILE (default: this
 // program), then runs the steps named on the command line in order:
 //   splash | fade          TSplash opened and closed, without and with FadingInterval
-//   box | dialog | onerror the next paint of the window fails; TExceptionHandler reports it with
+//   box | dialog | onerror the first paint of a new panel fails; TExceptionHandler reports it with
 //                          SimpleMessageBox, the default error dialog, or an OnError handler
 //   quit                   closes the example (else it stays open)
 using System;
@@ -15,7 +15,6 @@ static class InvisiblesExample
     static string[] Steps;
     static Form Window;
     static TExceptionHandler Handler;
-    static string Failing;
 
     [STAThread]
     static void Main(string[] Args)
@@ -25,7 +24,7 @@ static class InvisiblesExample
         Index = Named ? 0 : -1;
         TVersionInfo Info = new TVersionInfo();
         Info.FileName = FileName;
-        Console.WriteLine("TVersionInfo {0}: ProductName={1} FileVersion={2} ({3}.{4}.{5}.{6}) CompanyName={7} FileDescription={8}",
+        Console.WriteLine("TVersionInfo {0}: ProductName={1} FileVersion={2} MajorVersion={3} MinorVersion={4} Release={5} Build={6} CompanyName={7} FileDescription={8}",
             Info.FileName, Info.ProductName, Info.FileVersion, Info.MajorVersion, Info.MinorVersion, Info.Release, Info.Build,
             Info.CompanyName, Info.FileDescription);
 
@@ -35,13 +34,6 @@ static class InvisiblesExample
         Application.ThreadException += delegate { Next(); };
         Window = new Form();
         Window.Text = "006_Invisibles example";
-        Window.Paint += delegate
-        {
-            string Name = Failing;
-            Failing = null;
-            if (Name != null)
-                throw new InvalidOperationException("Example failure (" + Name + ")");
-        };
         Window.Shown += delegate { Next(); };
         Application.Run(Window);
     }
@@ -50,7 +42,9 @@ static class InvisiblesExample
 
     static void Next()
     {
-        Window.BeginInvoke((MethodInvoker)Step);
+        // The default error dialog's Close button exits the application: the window is gone then.
+        if (Window.IsHandleCreated)
+            Window.BeginInvoke((MethodInvoker)Step);
     }
 
     static void Step()
@@ -78,8 +72,14 @@ static class InvisiblesExample
             Handler.SimpleMessageBox = Name == "box";
             if (Name == "onerror")
                 Handler.OnError += Reported;
-            Failing = Name;
-            Window.Invalidate();
+            // A new panel for each failure: on mono a window whose paint failed is not painted again.
+            Panel Failing = new Panel { Dock = DockStyle.Fill };
+            Failing.Paint += delegate
+            {
+                Window.Controls.Remove(Failing);
+                throw new InvalidOperationException("Example failure (" + Name + ")");
+            };
+            Window.Controls.Add(Failing);
             return;
         }
         else if (Name == "quit")
