@@ -21,7 +21,7 @@ public class UsesPluginTests : IDisposable
         foreach (string Namespace in new[] { "System", "System.Collections", "System.Drawing", "System.Windows.Forms" })
             File.WriteAllText(Path.Combine(Folder, Namespace + ".T.pas"), "unit " + Namespace + ".T;\n");
         TypeList.TTypeList List = new TypeList.TTypeList();
-        List.KnownTypes.AddRange(new[] { "Timer,System.Windows.Forms", "Timer,System.Timers", "TArrayList,System.Collections,@" });
+        List.KnownTypes.AddRange(new[] { "Timer,System.Windows.Forms", "Timer,System.Timers", "TArrayList,System.Collections,@", "Timer,System.Windows" });
         List.StoreTo(Path.Combine(Folder, "TypeList.xml"));
         File.Delete(OptionsFile);
     }
@@ -112,8 +112,8 @@ public class UsesPluginTests : IDisposable
         Editor.BlockAfter = new OTACharPos { Line = 2, CharIndex = 15 };
         FindNamespaces((Dialog, Combo, Copy) =>
         {
-            Assert.Equal(new object[] { "System.Timers", "System.Windows.Forms" }, Combo.Items.Cast<object>());
-            Combo.SelectedIndex = 1;
+            Assert.Equal(new object[] { "System.Windows", "System.Timers", "System.Windows.Forms" }, Combo.Items.Cast<object>());
+            Combo.SelectedIndex = 2;
             Copy.PerformClick();
         });
         Assert.Equal("System.Windows.Forms", Clipboard.GetText());

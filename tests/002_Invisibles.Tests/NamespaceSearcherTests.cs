@@ -21,7 +21,8 @@ public class NamespaceSearcherTests
         Environment.SetEnvironmentVariable("PATH", Dir + ":" + Environment.GetEnvironmentVariable("PATH"));
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Dir, "data"));
         string[] Types = { "ArrayList,System.Collections", "TArrayList,System.Collections", "Hashtable,System.Collections",
-            "Timer,System.Timers", "Timer,System.Threading,@", "Form,System.Windows.Forms,@" };
+            "Timer,System.Timers", "Timer,System.Threading,@", "Form,System.Windows.Forms,@",
+            "Queue,System.Collections.Generic", "Queue,System.Collections" };
         File.WriteAllText(Path.Combine(Dir, "types.xml"),
             "<TTypeList xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xmlns:xsd='http://www.w3.org/2001/XMLSchema'><KnownTypes>"
             + string.Concat(Types.Select(T => "<anyType xsi:type='xsd:string'>" + T + "</anyType>")) + "</KnownTypes></TTypeList>");
@@ -58,6 +59,9 @@ public class NamespaceSearcherTests
         // The name is searched once and listed with each of its namespaces; names whose last
         // field is "@" are not searched themselves.
         Assert.Equal("Timer/System.Threading;Timer/System.Timers", Rows(Page(0)));
+        // A name in two namespaces is listed once with each, a namespace inside another's name too.
+        Search("queue", 0);
+        Assert.Equal("Queue/System.Collections;Queue/System.Collections.Generic", Rows(Page(0)));
         Search("form", 0);
         Assert.Equal("", Rows(Page(0)));
         Assert.True(Get<Button>("BtnSearch").Enabled);

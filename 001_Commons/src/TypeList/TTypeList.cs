@@ -32,7 +32,7 @@ namespace TypeList
 					others = (string)KnownTypeHash[pair[0].ToUpper()];
 					if (Equals(others, null))
 						KnownTypeHash[pair[0].ToUpper()] = pair[1];
-					else if (others.ToUpper().IndexOf(pair[1].ToUpper()) < 0)
+					else if (Array.IndexOf(others.ToUpper().Split(','), pair[1].ToUpper()) < 0)
 						KnownTypeHash[pair[0].ToUpper()] = pair[1] + "," + others;
 					I++;
 				} while (I != TempNum2);

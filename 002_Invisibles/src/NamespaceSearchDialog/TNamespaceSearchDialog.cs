@@ -333,6 +333,10 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
   public TNamespaceSearchDialog() {
     this.InitializeComponent();
     this.Text = Application.ProductName;
+    // Both buttons start disabled; TextTarget_TextChanged enables them once the target text is
+    // non-blank.
+    this.BtnSearch.Enabled = false;
+    this.BtnRefine.Enabled = false;
     #region ApplicationSts
     this.ApplicationSts = TApplicationSts.Load(typeof(TApplicationSts));
     this.TextTarget.Text = this.ApplicationSts.Target;
@@ -349,10 +353,6 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     #endregion
     #region Options
     this.Options = TOptions.Load(typeof(TOptions));
-    // Both buttons start disabled; TextTarget_TextChanged enables them once the target text is
-    // non-blank.
-    this.BtnSearch.Enabled = false;
-    this.BtnRefine.Enabled = false;
     #endregion
     #region KnownType
     this.TypeList = TTypeList.Load(typeof(TTypeList), this.Options.TypeListPath);
@@ -388,9 +388,10 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
   #region Event Handler
   /// <summary>
   /// AutoCheck is off, so clicking a checked option clears it and the user can leave both options
-  /// unset.
+  /// unset. On mono a click toggles the option before Click runs even so: that is undone first.
   /// </summary>
   private void RadioBegin_Click(object sender, System.EventArgs e){
+    if(Type.GetType("Mono.Runtime") != null) this.RadioBegin.Checked = !this.RadioBegin.Checked;
     if(this.RadioBegin.Checked) {
       // ラジオボタンが選択されている時は
       // ラジオボタンを解除する。
@@ -406,6 +407,7 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
   }
 
   private void RadioEnd_Click(object sender, System.EventArgs e){
+    if(Type.GetType("Mono.Runtime") != null) this.RadioEnd.Checked = !this.RadioEnd.Checked;
     if(this.RadioEnd.Checked) {
       // ラジオボタンが選択されている時は
       // ラジオボタンを解除する。
@@ -552,6 +554,7 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
       // Form state is saved before disposal so the next launch can restore it, and the shared
       // search file is then deleted.
       this.ApplicationSts.Target = this.TextTarget.Text;
+      this.TakeTypedErrorN();
       this.ApplicationSts.ErrorN = (int)this.UpDownErrorN.Value;
       this.ApplicationSts.Begin = this.RadioBegin.Checked;
       this.ApplicationSts.End = this.RadioEnd.Checked;
@@ -563,6 +566,13 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
       }
     }
     base.Dispose(Disposing);
+  }
+  /// <summary>
+  /// mono's up-down takes a typed count only on Return; it is taken here, as .NET's Value does.
+  /// </summary>
+  private void TakeTypedErrorN() {
+    typeof(UpDownBase).GetMethod("ValidateEditText", System.Reflection.BindingFlags.Instance
+      | System.Reflection.BindingFlags.NonPublic).Invoke(this.UpDownErrorN, null);
   }
   private string Run(string ExeName, string Pars) {
     string Result;
@@ -588,6 +598,7 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
   }
 
   private void Search(string Target, string TargetFilePath, ListView ListResults) {
+    this.TakeTypedErrorN();
     // Begin and End are mutually exclusive. Begin adds a leading ^ and End a trailing $; with
     // neither set the target is passed unanchored.
     if(this.RadioBegin.Checked) {
@@ -617,16 +628,17 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     StringReader SR;
     string Line, NamespaceName;
     string[] CoNames;
+    System.Collections.Generic.HashSet<string> Listed = new System.Collections.Generic.HashSet<string>();
 
     SR = new StringReader (this.Run(ExeName, Pars));
     Line = SR.ReadLine();
     while(Line != null) {
           // Every output line is processed, the last one too. The hash is looked up by the
           // upper-cased matched name, so lookup is case-insensitive.
-          // Lines with no entry are skipped, and an entry holding several comma-separated
-          // namespaces adds one row per namespace.
+          // Lines with no entry or a name listed already are skipped, and an entry holding
+          // several comma-separated namespaces adds one row per namespace.
           NamespaceName = this.TypeList.KnownTypeHash[Line.ToUpper()] as string;
-          if(NamespaceName != null) {
+          if(NamespaceName != null && Listed.Add(Line.ToUpper())) {
             CoNames = NamespaceName.Split(',');
             for(EnumIdx = 0; EnumIdx <= CoNames.GetUpperBound(0); ++EnumIdx) {
               NamespaceName = CoNames[EnumIdx];
@@ -675,7 +687,9 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     // first page.
     TabPage TabPage = this.TabControl.TabPages[Index];
     this.TabControl.TabPages.RemoveAt(Index);
-    TObjectHelper.Free(TabPage);
+    // Freed once the message in hand is done: mono still hands the page's list the mouse-up of
+    // the context menu's click.
+    this.BeginInvoke(new MethodInvoker(delegate { TObjectHelper.Free(TabPage); }));
   }
   #endregion
 }

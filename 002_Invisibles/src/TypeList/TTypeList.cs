@@ -43,9 +43,8 @@ namespace TypeList
 				}
 				else
 				{
-					// A substring test, so an assembly whose name is inside one already listed is
-					// skipped.
-					if (AIn.ToUpper().IndexOf(Parts[1].ToUpper()) < 0)
+					// Only an assembly equal to one already listed is skipped.
+					if (Array.IndexOf(AIn.ToUpper().Split(','), Parts[1].ToUpper()) < 0)
 					{
 						// Newer assemblies go first, e.g. "B" then "A" gives "A,B".
 						KnownTypeHash[Parts[0].ToUpper()] = String.Concat(Parts[1], String.Concat(",", AIn));
