@@ -85,7 +85,7 @@ static class IdeHost
                 if (Item == null)
                     throw new ArgumentException("no menu item " + Arg);
                 if (!Item.Execute())
-                    Console.WriteLine("  " + Arg + " is disabled");
+                    Console.WriteLine("  " + Arg + " can't be reached: it or a menu above it is hidden or disabled");
                 break;
             case "idle": BorlandIDE.IdleNotifier.DoIdle(); break;
             case "notify":

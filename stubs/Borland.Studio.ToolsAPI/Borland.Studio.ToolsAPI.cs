@@ -243,11 +243,15 @@ namespace Borland.Studio.ToolsAPI
 
         public int Depth { get { return Parent == null ? 0 : Parent.Depth + 1; } }
 
-        /// <summary>A click on the item or its shortcut: a disabled item does nothing.</summary>
+        /// <summary>
+        /// A click on the item or its shortcut: it does something only where a user can reach it,
+        /// visible and enabled, under menus that are visible and enabled.
+        /// </summary>
         public bool Execute()
         {
-            if (!Enabled)
-                return false;
+            for (TMenuItem Item = this; Item != null; Item = Item.Parent)
+                if (!Item.Enabled || !Item.Visible)
+                    return false;
             if (Executed != null)
                 Executed(this, EventArgs.Empty);
             return true;

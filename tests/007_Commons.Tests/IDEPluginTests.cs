@@ -96,7 +96,7 @@ public class IDEPluginTests : IDisposable
                 Dialog.DialogResult = DialogResult.Cancel;
         };
         Application.Idle += Handler;
-        Item().Execute();
+        Assert.True(Item().Execute());
         if (Failure != null)
             throw Failure;
     }
@@ -160,7 +160,7 @@ public class IDEPluginTests : IDisposable
     }
 
     [Fact]
-    public void OtherPersonalitiesGetADisabledItemAndNoProjectAPlaceholder()
+    public void OtherPersonalitiesGetADisabledItemAndNoProjectAHiddenOne()
     {
         Register(new TOptions { TrayAreaInjector = true }, Path.Combine(Dir, "App.csproj"), OTAIDEPersonalities.sCSharpPersonality);
         Assert.False(Item().Enabled);
@@ -168,11 +168,8 @@ public class IDEPluginTests : IDisposable
         BorlandIDE.IdleNotifier.DoIdle();
         Assert.Equal(new[] { "", OTAIDEPersonalities.sCSharpPersonality }, TrayAreaClass.Panels.Values);
         Register(null, null);
-        Dialog(Dialog =>
-        {
-            Assert.Equal("<No Open Project>", Dialog.ProjectPath);
-            Assert.Null(Dialog.OTAOptions);
-        });
+        Assert.False(Item().Visible);
+        Assert.False(Item().Execute());
     }
 
     [Fact]

@@ -9,13 +9,12 @@ public class IDEPluginTests
 {
     const string Make = "RegionalizeMakeRegionItem", Remove = "RegionalizeRemoveRegionItem";
 
-    /// <summary>A fresh IDE with the plug-in, the project (if any) active, the text open and lines First..Last selected.</summary>
-    static TSourceEditor Open(string Text, int First, int Last, string Personality = null)
+    /// <summary>A fresh IDE with the plug-in, a project active (the menu needs one), the text open and lines First..Last selected.</summary>
+    static TSourceEditor Open(string Text, int First, int Last, string Personality = OTAIDEPersonalities.sDelphiPersonality)
     {
         BorlandIDE.Start();
         IDEPlugin.TIDEPlugin.IDERegister();
-        if (Personality != null)
-            BorlandIDE.Modules.SetActiveProject(new TProject("P.proj", Personality));
+        BorlandIDE.Modules.SetActiveProject(new TProject("P.proj", Personality));
         string FileName = Path.GetTempFileName();
         File.WriteAllText(FileName, Text);
         TSourceEditor Result = BorlandIDE.Modules.OpenModule(FileName).SourceEditor;
@@ -32,7 +31,7 @@ public class IDEPluginTests
     [Fact]
     public void MakeRegionPutsADelphiOrCSharpRegionAroundTheSelectedLines()
     {
-        // No project: Delphi syntax; the // comment becomes the title (offsets count UTF-8 bytes).
+        // Delphi syntax; the // comment becomes the title (offsets count UTF-8 bytes).
         TSourceEditor Editor = Open("ü\n  // Helpers\n  A;\n  B;\nend.\n", 2, 4);
         Click(Make);
         Assert.Equal("ü\n  {$region 'Helpers'}\n  A;\n  B;\n  {$endregion}\nend.\n", Editor.Text);
@@ -114,12 +113,11 @@ public class IDEPluginTests
     {
         Open("A;\n", 1, 1);
         TMenuItem Parent = BorlandIDE.MainMenu.Find("RegionalizeItem");
-        Assert.False(Parent.Enabled);
-        TProject Project = new TProject("P.dproj", OTAIDEPersonalities.sDelphiPersonality);
-        BorlandIDE.Modules.SetActiveProject(Project);
         Assert.True(Parent.Enabled);
-        Project.Close();
+        ((TProject)BorlandIDE.Modules.ActiveProject).Close();
         Assert.False(Parent.Enabled);
+        Assert.False(BorlandIDE.MainMenu.Find(Make).Execute());
+        Assert.Empty(BorlandIDE.Messages.Messages);
         BorlandIDE.Wizards.Shutdown();
         Assert.Empty(BorlandIDE.Wizards.Wizards);
         Assert.DoesNotContain(BorlandIDE.MainMenu.Items, Item => Item.Name.StartsWith("Regionalize"));

@@ -170,14 +170,22 @@ namespace NamespacesDialog
 			this.TypeList = TypeList;
 			
 			// A zero width means no dialog has been closed yet in this process, so the first one
-			// is centred.
+			// is centred; else OnLoad puts it where the last one was closed.
 			if (Equals(Size_1.Width , 0))
 				CenterToScreen();
-			else {
+			BtnCopy.Enabled = false;
+		}
+		
+		/// <summary>
+		/// The kept size is set once the form has scaled itself to its font, so that it stays as kept.
+		/// </summary>
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			if (!Equals(Size_1.Width , 0)) {
 				Size = Size_1;
 				Location = Location_1;
 			}
-			BtnCopy.Enabled = false;
 		}
 		
 		[BrowsableAttribute(false)]
