@@ -140,6 +140,29 @@ public class JobTests
 	}
 
 	[Fact]
+	public void MergedTypesOfAListedNamespaceTakeItsPrefixAndFollowItsTweak()
+	{
+		if (Delegated(GetType())) return;
+		TOptions O = new TOptions();
+		O.SetKnownNamespace("Fixture", "Q", false);
+		O.Store();
+		Main.TFormMain F = StartLoaded();
+		string Folder = NewFolder();
+		System.Reflection.Emit.AssemblyBuilder Merged = AppDomain.CurrentDomain.DefineDynamicAssembly(
+			new System.Reflection.AssemblyName("Merged"), System.Reflection.Emit.AssemblyBuilderAccess.Save, Folder);
+		Merged.DefineDynamicModule("Merged", "Merged.dll").DefineType("Fixture.Table", System.Reflection.TypeAttributes.Public).CreateType();
+		Merged.Save("Merged.dll");
+		Field<OpenFileDialog>(F, "DialogLoad").FileName = Path.Combine(Folder, "Merged.dll");
+		Accept(() => Pick(F, "ItemAssembly", "ItemMerge"));
+		Assert.Contains("Fixture.Widget=TQWidget", Rows(F, "ListNames"));
+		Assert.Contains("Fixture.Table=TQTable", Rows(F, "ListNames"));
+		Row(F, "ListNamespaces", "Fixture").Selected = true;
+		Accept(() => PickContext(F, "ListNamespaces", "ItemNamespacesTweak"), D => Field<TextBox>(D, "TextItem").Text = "R");
+		Assert.Contains("Fixture.Widget=TRWidget", Rows(F, "ListNames"));
+		Assert.Contains("Fixture.Table=TRTable", Rows(F, "ListNames"));
+	}
+
+	[Fact]
 	public void OptionsAreStoredAndRefreshTheNamesWhenNeeded()
 	{
 		if (Delegated(GetType())) return;

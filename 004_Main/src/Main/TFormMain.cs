@@ -1076,10 +1076,12 @@ namespace Main
 								if (Refresh)
 								{
 									Item = (ListViewItem) this.Names[TypeName.ToUpper()];
-									if (NamespasePrefixes[NamespaceName.ToUpper()] == null)
-									{
-										ItemPackage = (ListViewItem) this.Namespaces[NamespaceName.ToUpper()];
-									}
+								}
+								// A namespace already listed, when refreshing or merging, gives
+								// its row, so its prefix is taken and its Tag extended.
+								if (NamespasePrefixes[NamespaceName.ToUpper()] == null)
+								{
+									ItemPackage = (ListViewItem) this.Namespaces[NamespaceName.ToUpper()];
 								}
 								// A type is processed either as an existing row during refresh, or
 								// as a name not yet listed when merging. This keeps a type found
