@@ -89,7 +89,7 @@ static class IdeHost
                 break;
             case "idle": BorlandIDE.IdleNotifier.DoIdle(); break;
             case "notify":
-                BorlandIDE.Service.Notify((OTAFileNotification)Enum.Parse(typeof(OTAFileNotification), Arg), Module == null ? "" : Module.FileName);
+                BorlandIDE.Service.Notify((OTAFileNotification)Enum.Parse(typeof(OTAFileNotification), Arg));
                 break;
             case "compile": BorlandIDE.Service.Compile(); break;
             case "save": BorlandIDE.Modules.SaveAll(); break;

@@ -38,20 +38,13 @@ namespace Borland.Studio.ToolsAPI
     public class FileNotificationEventArgs : EventArgs
     {
         public readonly OTAFileNotification NotifyCode;
-        public readonly string FileName;
-        public FileNotificationEventArgs(OTAFileNotification NotifyCode, string FileName)
-        {
-            this.NotifyCode = NotifyCode;
-            this.FileName = FileName;
-        }
+        public FileNotificationEventArgs(OTAFileNotification NotifyCode) { this.NotifyCode = NotifyCode; }
     }
 
     public delegate void FileNotificationHandler(object Sender, FileNotificationEventArgs Args);
 
     public class AfterCompileEventArgs : EventArgs
     {
-        public readonly bool Succeeded;
-        public AfterCompileEventArgs(bool Succeeded) { this.Succeeded = Succeeded; }
     }
 
     public delegate void AfterCompileHandler(object Sender, AfterCompileEventArgs Args);
@@ -488,7 +481,7 @@ namespace Borland.Studio.ToolsAPI
             TModule Result = new TModule(FileName);
             Modules.Add(Result);
             CurrentModule = Result;
-            BorlandIDE.Service.Notify(OTAFileNotification.ofnFileOpened, FileName);
+            BorlandIDE.Service.Notify(OTAFileNotification.ofnFileOpened);
             return Result;
         }
 
@@ -496,7 +489,7 @@ namespace Borland.Studio.ToolsAPI
         public void SetActiveProject(IOTAProject Project)
         {
             ActiveProject = Project;
-            BorlandIDE.Service.Notify(OTAFileNotification.ofnActiveProjectChanged, Project == null ? "" : Project.FileName);
+            BorlandIDE.Service.Notify(OTAFileNotification.ofnActiveProjectChanged);
         }
 
         /// <summary>Saves the active project and every modified module.</summary>
@@ -622,17 +615,17 @@ namespace Borland.Studio.ToolsAPI
 
         public IOTAEnvironmentOptions EnvironmentOptions { get { return FEnvironmentOptions; } }
 
-        public void Notify(OTAFileNotification NotifyCode, string FileName)
+        public void Notify(OTAFileNotification NotifyCode)
         {
             if (FileNotification != null)
-                FileNotification(this, new FileNotificationEventArgs(NotifyCode, FileName));
+                FileNotification(this, new FileNotificationEventArgs(NotifyCode));
         }
 
-        /// <summary>Compiles the active project: it succeeds when there is one.</summary>
+        /// <summary>Compiles the active project.</summary>
         public void Compile()
         {
             if (AfterCompile != null)
-                AfterCompile(this, new AfterCompileEventArgs(BorlandIDE.Modules.ActiveProject != null));
+                AfterCompile(this, new AfterCompileEventArgs());
         }
     }
 

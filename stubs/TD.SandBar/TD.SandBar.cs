@@ -99,11 +99,6 @@ namespace TD.SandBar
 			FOwner = Owner;
 		}
 
-		public MenuButtonItem this[int Index]
-		{
-			get { return (MenuButtonItem) List[Index]; }
-		}
-
 		public void AddRange(MenuButtonItem[] Items)
 		{
 			foreach (MenuButtonItem Item in Items)
@@ -156,11 +151,6 @@ namespace TD.SandBar
 		internal ToolbarItemCollection(MenuBar Owner)
 		{
 			FOwner = Owner;
-		}
-
-		public ToolbarItemBase this[int Index]
-		{
-			get { return (ToolbarItemBase) List[Index]; }
 		}
 
 		public void AddRange(ToolbarItemBase[] Items)

@@ -148,7 +148,7 @@ public class UsesPluginTests : IDisposable
         Assert.False(Item("PUsesTUnitsInsertionItem").Checked);
         Assert.True(Item("PUsesReformatUsesItem").Visible);
         Assert.Equal(0, Item("PUsesFindNamespacesItem").Shortcut);
-        BorlandIDE.Service.Notify(OTAFileNotification.ofnPackageInstalled, "");
+        BorlandIDE.Service.Notify(OTAFileNotification.ofnPackageInstalled);
         Assert.Equal(0x604E, Item("PUsesFindNamespacesItem").Shortcut);
         BorlandIDE.Modules.SetActiveProject(new TProject("P.csproj", OTAIDEPersonalities.sCSharpPersonality));
         Assert.False(Uses.Enabled);

@@ -74,7 +74,7 @@ public class IDEPluginTests
         Register(null);
         Assert.False(Item(Dynamic).Checked);
         Item(Check).Shortcut = 0x4041;
-        BorlandIDE.Service.Notify(OTAFileNotification.ofnPackageInstalled, "");
+        BorlandIDE.Service.Notify(OTAFileNotification.ofnPackageInstalled);
         Assert.Equal(0x4041, Item(Check).Shortcut);
     }
 
@@ -103,7 +103,7 @@ public class IDEPluginTests
         foreach (OTAFileNotification Code in new[] { OTAFileNotification.ofnPackageInstalled, OTAFileNotification.ofnPackageUninstalled, OTAFileNotification.ofnFileOpened })
         {
             Item(Check).Shortcut = 0;
-            BorlandIDE.Service.Notify(Code, "");
+            BorlandIDE.Service.Notify(Code);
             Assert.Equal(0xC045, Item(Check).Shortcut);
         }
         Assert.Empty(TrayAreaClass.Panels);

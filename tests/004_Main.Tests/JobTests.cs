@@ -134,7 +134,7 @@ public class JobTests
 		Other.StoreTo(List);
 		Accept(() => Pick(F, "ItemPrefixUnit", "ItemAppendToTypeList"));
 		TTypeList Appended = TTypeList.Load(typeof(TTypeList), List);
-		Assert.Equal(Types.Length + 1, Appended.KnownTypes.Count);
+		Assert.Equal(Types.Length + 2, Appended.KnownTypes.Count);
 		Assert.Equal("Foo,Bar", Appended.KnownTypes[0]);
 		Assert.Equal("Fixture", Appended.KnownTypeHash["TWIDGET"]);
 	}

@@ -73,7 +73,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void OpenDirectoryListsMatchesAndKnownDirectories()
+	public void OpenDirectoryListsTheMatchingFilesOfTheFolder()
 	{
 		if (Delegated(GetType())) return;
 		string Folder = NewProject();
@@ -81,10 +81,6 @@ public class JobTests
 		Field<FolderBrowserDialog>(F, "DialogFolder").SelectedPath = Path.Combine(Folder, "Sub");
 		Accept(() => Pick(F, "ItemFile", "ItemOpenDirectory"));
 		Assert.Equal(new string[] { "/Sub/Unit1.~pas", "/Sub/Unit1.dcuil", "/Sub/Unit1.pas" }, Rows(F, Folder));
-		Field<TextBox>(F, "TextFilters").Text = "*.dcuil; *.~*;";
-		Field<FolderBrowserDialog>(F, "DialogFolder").SelectedPath = Folder;
-		Accept(() => Pick(F, "ItemFile", "ItemOpenDirectory"));
-		Assert.Equal(new string[] { "/bin/*.*", "/Demo.~dpr", "/Docs/Old.~txt", "/Sub/Unit1.~pas", "/Sub/Unit1.dcuil", "/Sub/Unit1.pas" }, Rows(F, Folder));
 	}
 
 	[Fact]

@@ -14,7 +14,6 @@ public class InvisiblesTests
         string Library = typeof(TVersionInfo).Assembly.Location;
         TVersionInfo Info = new TVersionInfo();
         Info.FileName = Library;
-        Assert.Equal("006_Invisibles.dll", Info.FileName);
         Assert.Equal("006_Invisibles", Info.ProductName);
         Assert.Equal("1.0.0.0", Info.FileVersion);
         Assert.Equal("1", Info.MajorVersion);

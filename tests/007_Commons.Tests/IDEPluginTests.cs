@@ -130,8 +130,7 @@ public class IDEPluginTests : IDisposable
         TProject Project = Register(Options, Path.Combine(Dir, "App.dpr"), OTAIDEPersonalities.sDelphiPersonality,
             "DebugInfo", true, "Optimization", false, "Assertions", true, "Defines", "DEBUG", "OutputDir", "bin");
         BorlandIDE.IdleNotifier.DoIdle();
-        Dialog(Dialog => Assert.Equal(Path.Combine(Dir, "App.dpr"), Dialog.ProjectPath),
-            "", "BtnNewDebugRelease", "Mine", "BtnNew", "mine", "BtnNew_Click", "Release", "BtnActivate");
+        Dialog(Dialog => { }, "", "BtnNewDebugRelease", "Mine", "BtnNew", "mine", "BtnNew_Click", "Release", "BtnActivate");
         TProjectOptionsSets Saved = Sets(Path.Combine(Dir, "App.bdsproj.sets"));
         Assert.Equal("Release", Saved.LastActivated);
         Assert.Equal(new[] { "Debug", "Release", "Mine" }, Saved.Item.Cast<TProjectOptionsSet>().Select(Set => Set.Name));

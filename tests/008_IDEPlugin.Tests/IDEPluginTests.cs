@@ -103,7 +103,7 @@ public class IDEPluginTests
         // Keys.None (the default) leaves the item's shortcut alone.
         BorlandIDE.MainMenu.Find(Remove).Shortcut = 0x4041;
         BorlandIDE.MainMenu.Find(Make).Shortcut = 0;
-        BorlandIDE.Service.Notify(OTAFileNotification.ofnPackageInstalled, "");
+        BorlandIDE.Service.Notify(OTAFileNotification.ofnPackageInstalled);
         Assert.Equal(0x6052, BorlandIDE.MainMenu.Find(Make).Shortcut);
         Assert.Equal(0x4041, BorlandIDE.MainMenu.Find(Remove).Shortcut);
     }

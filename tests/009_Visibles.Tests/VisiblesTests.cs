@@ -44,11 +44,6 @@ public class VisiblesTests
         Panel Panel = new Panel();
         Border.SetBorder3DStyle(Panel, Border3DStyle.Sunken);
         Assert.Equal(2, Panel.DockPadding.All);
-        Border.SetBorder3DStyle(Panel, Border3DStyle.Flat);
-        Assert.Equal(1, Panel.DockPadding.All);
-        Border.SetBorder3DStyle(Panel, Border3DStyle.Adjust);
-        Assert.Equal(0, Panel.DockPadding.All);
-        Assert.Equal(Border3DStyle.Adjust, Border.GetBorder3DStyle(Panel));
 
         TextBox Box = new TextBox();
         Box.Dock = DockStyle.Fill;

@@ -146,13 +146,11 @@ namespace Commons
 		
 		/// <summary>
 		/// The class reference (metaclass) of TSettingsObject. A subclass declares its own nested
-		/// ClassRef, derived from its parent's, that holds the subclass and has its own Instance;
+		/// ClassRef, derived from its parent's, that holds the subclass and has an Instance;
 		/// TObjectHelper.ClassType gives that one for an object of the subclass.
 		/// </summary>
 		[CLSCompliantAttribute(false)]
 		public class ClassRef: Borland.Delphi.__AliasType {
-			public static ClassRef Instance = new ClassRef();
-			
 			public ClassRef()
 			{
 				FInstanceTypeHandle = typeof(TSettingsObject).TypeHandle;

@@ -66,7 +66,7 @@ namespace Options
 		
 		[CLSCompliantAttribute(false)]
 		public new class ClassRef: Commons.TSettingsObject.ClassRef {
-			public static new ClassRef Instance = new ClassRef();
+			public static ClassRef Instance = new ClassRef();
 			
 			public ClassRef()
 			{

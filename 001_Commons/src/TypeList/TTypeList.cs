@@ -62,7 +62,7 @@ namespace TypeList
 		
 		[CLSCompliantAttribute(false)]
 		public new class ClassRef: Commons.TSettingsObject.ClassRef {
-			public static new ClassRef Instance = new ClassRef();
+			public static ClassRef Instance = new ClassRef();
 			
 			public ClassRef()
 			{

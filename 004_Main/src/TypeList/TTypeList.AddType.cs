@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 
 namespace TypeList
 {
@@ -8,11 +7,6 @@ namespace TypeList
 	/// </summary>
 	public partial class TTypeList
 	{
-		/// <summary>
-		/// The entries of KnownTypes, so that none is added twice. Built from KnownTypes on first use.
-		/// </summary>
-		internal Hashtable Entries;
-
 		/// <summary>
 		/// Adds "Name,Namespace", or "Name,Namespace,@" for an Alias. An alias (the Delphi name of a
 		/// type that is listed under its .NET name too) is found by its exact name but stays out of
@@ -23,17 +17,7 @@ namespace TypeList
 			string Entry = String.Concat(Name, ",", Namespace);
 			if (Alias)
 				Entry = String.Concat(Entry, ",@");
-			if (Entries == null)
-			{
-				Entries = new Hashtable();
-				foreach (string S in KnownTypes)
-					Entries[S] = null;
-			}
-			if (!Entries.Contains(Entry))
-			{
-				Entries.Add(Entry, null);
-				KnownTypes.Add(Entry);
-			}
+			KnownTypes.Add(Entry);
 		}
 	}
 }
