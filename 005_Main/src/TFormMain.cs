@@ -396,11 +396,12 @@ namespace Main{
 	}
 	private void ListFile_DragDrop(object sender, System.Windows.Forms.DragEventArgs e){
 		try{
-			// Only the first dropped path is opened; any error during the drop is ignored.
+			// Only the first dropped path is opened; an error during the drop is reported as any
+			// other error of the program.
 			string[] FilePath = (string[])e.Data.GetData(System.Windows.Forms.DataFormats.FileDrop);
 			if((FilePath!=null?FilePath.Length:0) > 0)
 				TryOpen(FilePath[0], false);
-		}catch(Exception){}
+		}catch(Exception E){ System.Windows.Forms.Application.OnThreadException(E); }
 	}
 	private void ListFile_DragEnter(object sender, System.Windows.Forms.DragEventArgs e){
 		e.Effect = System.Windows.Forms.DragDropEffects.Copy;

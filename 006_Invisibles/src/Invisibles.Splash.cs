@@ -113,16 +113,22 @@ namespace Invisibles
 			// The Disposed_ flag makes repeated calls do nothing.
 			if (!Disposed_)
 			{
-				if (TimerFading != null)
+				// The last fading tick clears the field on the splash thread, so it is read once.
+				System.Timers.Timer Timer = TimerFading;
+				if (Timer != null)
 				{
-					TimerFading.Stop();
+					Timer.Stop();
 					// Detach the handler so a tick already queued cannot touch the form after it
 					// is set to null below.
-					TimerFading.Elapsed -= new ElapsedEventHandler(this.TimerFadingElapsed);
+					Timer.Elapsed -= new ElapsedEventHandler(this.TimerFadingElapsed);
 				}		
 				if (FSplashForm != null)
 				{
-					FSplashForm.Close();
+					// A shown form is closed on the splash thread, which owns it.
+					if (FSplashForm.InvokeRequired)
+						FSplashForm.Invoke(new MethodInvoker(FSplashForm.Close));
+					else
+						FSplashForm.Close();
 				}		
 				this.TimerFading = null;
 				this.SplashThread = null;
@@ -227,8 +233,11 @@ namespace Invisibles
 				}
 				else
 				{
-					// With no fading the form is closed straight from the calling thread.
-					FSplashForm.Close();
+					// With no fading the form is closed at once, on the splash thread that owns it.
+					if (FSplashForm.InvokeRequired)
+						FSplashForm.Invoke(new MethodInvoker(FSplashForm.Close));
+					else
+						FSplashForm.Close();
 					this.SplashThread = null;
 					FSplashForm = null;
 				}

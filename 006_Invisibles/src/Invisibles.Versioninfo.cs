@@ -84,10 +84,7 @@ namespace Invisibles
         }
 		internal bool FEnabled;
 		
-		/// <summary>
-		/// The default value is a short zero while the property is a bool.
-		/// </summary>
-		[DefaultValue((short)(0))]
+		[DefaultValue(false)]
 		[Category("Behaviour")]
 		[Browsable(true)]
 		[Description("Enabled this before setting FileName")]

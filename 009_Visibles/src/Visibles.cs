@@ -46,14 +46,10 @@ namespace Visibles
             Container.Add(this);
             this.InitializeComponent();
         }
-        /// <summary>
-        /// The default is given as a short zero but the property is a bool, so the designer may not
-        /// treat false as the default.
-        /// </summary>
         [
             Category("Appearance"),
             Description("Determines if focus rectangle is shown"),
-            DefaultValue((short)0),
+            DefaultValue(false),
             Browsable(true)
         ]
         public bool ShowFocusCues
@@ -387,6 +383,12 @@ namespace Visibles
 
          internal void DockChangedHandler(object Sender, System.EventArgs e)
          {
+            System.Windows.Forms.Control Ctl = ((System.Windows.Forms.Control)(Sender));
+            // An undocked control needs no room on its parent, so the padding it was given goes.
+            if (Ctl.Dock == System.Windows.Forms.DockStyle.None && Ctl.Parent is System.Windows.Forms.ScrollableControl)
+            {
+                ((System.Windows.Forms.ScrollableControl)(Ctl.Parent)).DockPadding.All = 0;
+            }
             // Setting the style again recomputes the parent's dock padding for the new Dock value;
             // the handler is attached only at design time.
             SetBorder3DStyle(Sender, GetBorder3DStyle(Sender));
@@ -502,15 +504,14 @@ namespace Visibles
 
          public System.Drawing.Color TweakColor(System.Drawing.Color Color, int Delta)
          {
-            // Each channel is capped at 255 but has no lower bound, so a negative Delta that takes
-            // a channel below 0 makes FromArgb throw ArgumentException.
-            System.Drawing.Color Result = System.Drawing.Color.FromArgb(Color.A, System.Math.Min(Color.R + Delta, 255), System.Math.Min(Color.G + Delta, 255), System.Math.Min(Color.B + Delta, 255));
+            // Each channel is kept within 0..255, so a large Delta of either sign saturates.
+            System.Drawing.Color Result = System.Drawing.Color.FromArgb(Color.A, System.Math.Max(System.Math.Min(Color.R + Delta, 255), 0), System.Math.Max(System.Math.Min(Color.G + Delta, 255), 0), System.Math.Max(System.Math.Min(Color.B + Delta, 255), 0));
             return Result;
          }
 
          public System.Drawing.Color TweakColor(System.Drawing.Color Color, int RDelta, int GDelta, int BDelta)
          {
-            System.Drawing.Color Result = System.Drawing.Color.FromArgb(Color.A, System.Math.Min(Color.R + RDelta, 255), System.Math.Min(Color.G + GDelta, 255), System.Math.Min(Color.B + BDelta, 255));
+            System.Drawing.Color Result = System.Drawing.Color.FromArgb(Color.A, System.Math.Max(System.Math.Min(Color.R + RDelta, 255), 0), System.Math.Max(System.Math.Min(Color.G + GDelta, 255), 0), System.Math.Max(System.Math.Min(Color.B + BDelta, 255), 0));
             return Result;
          }
 
@@ -590,6 +591,9 @@ namespace Visibles
 
             else
             {
+                // A control that has a style already has its handlers, so setting a style again
+                // (or a Dock change at design time) changes only the style and the padding.
+                bool Registered = FBorder3DStyle.ContainsKey(C);
                 // The style is stored before any handler is attached, so a paint that runs
                 // straight after this finds the new value.
                 FBorder3DStyle[C] = Value;
@@ -598,12 +602,13 @@ namespace Visibles
                     // A null entry keeps the panel in Parents while stopping ParentPaintHandler
                     // from drawing a second border around it.
                     Parents[C] = null;
-                    // Calling this again with a non-Adjust value adds the handlers a second time,
-                    // so a panel can get duplicate Paint and Resize subscriptions.
-                    C.Paint += new System.Windows.Forms.PaintEventHandler(PaintHandler);
-                    // On a resize the whole panel is invalidated, so the border is redrawn at the
-                    // new edges rather than only in the newly exposed area.
-                    C.Resize += new System.EventHandler(ResizeHandler);
+                    if (!Registered)
+                    {
+                        C.Paint += new System.Windows.Forms.PaintEventHandler(PaintHandler);
+                        // On a resize the whole panel is invalidated, so the border is redrawn at
+                        // the new edges rather than only in the newly exposed area.
+                        C.Resize += new System.EventHandler(ResizeHandler);
+                    }
                     System.Windows.Forms.Panel Panel = ((System.Windows.Forms.Panel)(C));
                     switch (Value)
                     {
@@ -642,12 +647,15 @@ namespace Visibles
                     // The current parent is recorded so that ParentChangedHandler can later unhook
                     // the old parent's events.
                     Parents[C] = C.Parent;
-                    C.ParentChanged += new System.EventHandler(ParentChangedHandler);
                     // Dock changes are tracked only while the control is sited in a designer, so
                     // at run time the padding follows only parent and style changes.
-                    if (C.Site != null && C.Site.DesignMode)
+                    if (!Registered)
                     {
-                        C.DockChanged += new System.EventHandler(DockChangedHandler);
+                        C.ParentChanged += new System.EventHandler(ParentChangedHandler);
+                        if (C.Site != null && C.Site.DesignMode)
+                        {
+                            C.DockChanged += new System.EventHandler(DockChangedHandler);
+                        }
                     }
                     if (C.Parent != null)
                     {
@@ -691,8 +699,11 @@ namespace Visibles
                         }
                         // The parent draws the border in its own paint pass and redraws it on
                         // resize, because a control cannot paint outside its own bounds.
-                        C.Parent.Paint += new System.Windows.Forms.PaintEventHandler(ParentPaintHandler);
-                        C.Parent.Resize += new System.EventHandler(ParentResizeHandler);
+                        if (!Registered)
+                        {
+                            C.Parent.Paint += new System.Windows.Forms.PaintEventHandler(ParentPaintHandler);
+                            C.Parent.Resize += new System.EventHandler(ParentResizeHandler);
+                        }
                     }
                 }
             }

@@ -89,7 +89,7 @@ static class InvisiblesExample
 
     static void Reported(object Sender, UnhandledExceptionEventArgs e)
     {
-        Console.WriteLine("OnError: " + ((ThreadExceptionEventArgs)e.ExceptionObject).Exception.Message);
+        Console.WriteLine("OnError: " + ((Exception)e.ExceptionObject).Message);
         Handler.OnError -= Reported;
     }
 }

@@ -148,4 +148,17 @@ public class NamespaceSearcherTests
             Assert.Equal(Environment.GetCommandLineArgs()[1], ((TextBox)typeof(TNamespaceSearchDialog).GetField("TextTarget", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Next)).Text);
         }
     }
+
+    [Fact]
+    public void ThreadErrorsReachOnErrorAsTheirException()
+    {
+        if (Child.Delegated(GetType())) return;
+        Invisibles.TExceptionHandler Handler = new Invisibles.TExceptionHandler();
+        Handler.SimpleMessageBox = false;
+        object Seen = null;
+        Handler.OnError += (Sender, e) => Seen = e.ExceptionObject;
+        Exception Failure = new InvalidOperationException("lost");
+        Application.OnThreadException(Failure);
+        Assert.Same(Failure, Seen);
+    }
 }

@@ -63,6 +63,15 @@ public class JobTests
 		File.Copy(Path.Combine(Path.GetDirectoryName(Fixture), "006_Invisibles.dll"), Path.Combine(Folder, "006_Invisibles.dll"));
 		File.Copy(Fixture, Path.Combine(Folder, "Fixture.dll"));
 		File.WriteAllText(Path.Combine(Folder, "NoAssembly.dll"), "text");
+		// An assembly whose types derive from one of an assembly that is not there.
+		System.Reflection.Emit.AssemblyBuilder Missing = AppDomain.CurrentDomain.DefineDynamicAssembly(
+			new System.Reflection.AssemblyName("Missing"), System.Reflection.Emit.AssemblyBuilderAccess.Save, NewFolder());
+		Type Base = Missing.DefineDynamicModule("Missing", "Missing.dll").DefineType("Gone.Base", System.Reflection.TypeAttributes.Public).CreateType();
+		Missing.Save("Missing.dll");
+		System.Reflection.Emit.AssemblyBuilder Dependent = AppDomain.CurrentDomain.DefineDynamicAssembly(
+			new System.Reflection.AssemblyName("Dependent"), System.Reflection.Emit.AssemblyBuilderAccess.Save, Folder);
+		Dependent.DefineDynamicModule("Dependent", "Dependent.dll").DefineType("Gone.Derived", System.Reflection.TypeAttributes.Public, Base).CreateType();
+		Dependent.Save("Dependent.dll");
 		Field<FolderBrowserDialog>(F, "DialogFolder").SelectedPath = Folder;
 		Accept(() => Pick(F, "ItemAssembly", "ItemMergeAll"));
 		Assert.Equal("2 Assemblies, 5 Namespaces, 17 Types", Status(F));
@@ -167,8 +176,10 @@ public class JobTests
 	{
 		if (Delegated(GetType())) return;
 		Main.TFormMain F = StartLoaded();
+		Row(F, "ListNames", "Fixture.Hidden.Secret").Checked = false;
 		Accept(() => Pick(F, "ItemPrefixUnit", "ItemOptions"), D => Field<TextBox>(D, "TextClassPrefix").Text = "C");
 		Assert.Contains("Fixture.Widget=CWidget", Rows(F, "ListNames"));
+		Assert.Contains("Fixture.Hidden.Secret=CSecret -", Rows(F, "ListNames"));
 		Assert.True(Field<TFormOptions>(F, "FormOptions").RefreshRequired);
 		Accept(() => Pick(F, "ItemPrefixUnit", "ItemOptions"), D => Field<CheckBox>(D, "CheckFullOptionsInUnits").Checked = true);
 		Assert.False(Field<TFormOptions>(F, "FormOptions").RefreshRequired);
@@ -209,6 +220,9 @@ public class JobTests
 		TOptions Stored = TOptions.Load();
 		Assert.Equal("TGadget", ((TKnownType) Stored.KnownTypes[0]).DelphiName);
 		Assert.True(((TKnownNamespace) Stored.KnownNamespaces[0]).Exclude);
+		Accept(() => PickContext(F, "ListNamespaces", "ItemNamespacesTweak"), D => Field<TextBox>(D, "TextItem").Text = "");
+		Assert.Contains("Fixture= -", Rows(F, "ListNamespaces"));
+		Assert.Contains("Fixture.Color=TColor", Rows(F, "ListNames"));
 	}
 
 	[Fact]

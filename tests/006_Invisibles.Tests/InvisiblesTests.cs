@@ -26,6 +26,8 @@ public class InvisiblesTests
     [Fact]
     public void SplashOpensAndClosesWithAndWithoutFading()
     {
+        // The splash form belongs to the splash thread: a close from here must go through it.
+        Control.CheckForIllegalCrossThreadCalls = true;
         Form Plain = new Form();
         TSplash Splash = new TSplash(Plain);
         Splash.Open();
@@ -33,6 +35,12 @@ public class InvisiblesTests
         Assert.Equal(1.0, Plain.Opacity);
         Splash.Close();
         Assert.Null(Splash.SplashForm);
+        Splash = new TSplash(new Form());
+        Splash.Open();
+        Thread.Sleep(1000);
+        Splash.Dispose();
+        Assert.Null(Splash.SplashForm);
+        Control.CheckForIllegalCrossThreadCalls = false;
 
         Form Faded = new Form();
         Splash = new TSplash(Faded);
@@ -56,7 +64,7 @@ public class InvisiblesTests
         Handler.OnError += (Sender, e) => Seen = e.ExceptionObject;
         Exception Failure = new InvalidOperationException("lost");
         Handler.ThreadExceptionHandler(this, new ThreadExceptionEventArgs(Failure));
-        Assert.Same(Failure, ((ThreadExceptionEventArgs)Seen).Exception);
+        Assert.Same(Failure, Seen);
     }
 
     [Fact]

@@ -56,5 +56,7 @@ public class VisiblesTests
         Assert.Equal(1, Other.DockPadding.All);
         Assert.False(Border.CanExtend(new Form()));
         Assert.Equal(Color.FromArgb(255, 255, 230, 40), Border.TweakColor(Color.FromArgb(250, 220, 30), 10));
+        Assert.Equal(Color.FromArgb(255, 0, 30, 50), Border.TweakColor(Color.FromArgb(5, 40, 60), -10));
+        Assert.Equal(Color.FromArgb(255, 0, 40, 70), Border.TweakColor(Color.FromArgb(5, 40, 60), -10, 0, 10));
     }
 }

@@ -168,9 +168,9 @@ namespace IDEPlugin
 			System.String Unit;
 			bool UsesFound = false;
 			string Text = SelectedText;
-			// Splitting on space, comma and semicolon leaves empty pieces between separators.
+			// Splitting on white space, comma and semicolon leaves empty pieces between separators.
 			// Those are dropped below, so "uses A, B;" gives the units A and B.
-			Units = Text.Split(new char[] { ' ', ',', ';' });
+			Units = Text.Split(new char[] { ' ', '\t', '\r', '\n', ',', ';' });
 			for (i = 0; i < Units.Length; i++)
 			{
 				Unit = Units[i].Trim();
@@ -203,7 +203,7 @@ namespace IDEPlugin
 					else
 					{
 						// Strips the postfix so the base name can be checked against the known
-						// namespaces. With "T", "FORMST" becomes "FORMS".
+						// namespaces. With ".T", "SYSTEM.XML.T" becomes "SYSTEM.XML".
 						Unit = Unit.Substring(0, Unit.Length - Self.Options.UnitPostfix.Length);
 						if (Self.Options.KnownNamespaceHash.ContainsKey(Unit) && !UnitHash.Contains(Unit) && !Personality.RemoveNonT)
 							UnitList.Add((UnitList[i] as System.String).Substring(0, Unit.Length));
@@ -268,8 +268,10 @@ namespace IDEPlugin
 				}
 			}
 			// Every kept unit ends in ",\r\n", so this index lands on the last comma and turns it
-			// into ';'. If nothing was written (no units and no "uses"), the index is negative and
-			// this throws.
+			// into ';'. Without units (nothing written, or "uses" alone) there is no comma there,
+			// and this throws.
+			if (SortedUnitsText[SortedUnitsText.Length - 1 - System.Environment.NewLine.Length] != ',')
+				throw new System.ArgumentException("No units to reformat");
 			SortedUnitsText[SortedUnitsText.Length - 1 - System.Environment.NewLine.Length] = ';';
 			SelectedText = SortedUnitsText.ToString();
 			UnitList.Clear();

@@ -232,9 +232,8 @@ namespace Invisibles
 			lblDescription.Text = "An error has occurred in the application that has not been handled automatically. Choose the Continue button if you wish to continue using the application. Choose the Close button if you wish to halt the application. Use the Copy to Clipboard button to place the error information in the clipboard for use in providing to the application support group.";
 			lblErrorText.Text = E.Message;
 			eFullErrorText.Text = string.Format("Application: [{0}/{1}]\r\n{2}\r\n{3}", Application.ProductName, Application.ProductVersion, E.Message, E.ToString());
-			// Lightens each colour channel by 10 so the read-only details box stands out; a
-			// channel above 245 makes FromArgb throw.
-			eFullErrorText.BackColor = Color.FromArgb(eFullErrorText.BackColor.A, eFullErrorText.BackColor.R + 10, eFullErrorText.BackColor.G + 10, eFullErrorText.BackColor.B + 10);
+			// Lightens each colour channel by 10, up to 255, so the read-only details box stands out.
+			eFullErrorText.BackColor = Color.FromArgb(eFullErrorText.BackColor.A, Math.Min(255, eFullErrorText.BackColor.R + 10), Math.Min(255, eFullErrorText.BackColor.G + 10), Math.Min(255, eFullErrorText.BackColor.B + 10));
 			ResumeLayout();
 		}
 

@@ -41,9 +41,9 @@ namespace Invisibles
 				}
 				else
 				{
-					// The ThreadExceptionEventArgs is passed as the exception object, not
-					// e.Exception, and IsTerminating is false.
-					FOnError(sender, new UnhandledExceptionEventArgs(e, false));
+					// The thread's exception is passed as the exception object, and
+					// IsTerminating is false.
+					FOnError(sender, new UnhandledExceptionEventArgs(e.Exception, false));
 				};
 			};
 			if (FExitOnError)

@@ -110,6 +110,13 @@ namespace Visibles
 
 		internal void DockChangedHandler(Object Sender, EventArgs e)
 		{
+			System.Windows.Forms.Control C;
+			C = ((System.Windows.Forms.Control)(Sender));
+			// An undocked control needs no room on its parent, so the padding it was given goes.
+			if (C.Dock == DockStyle.None && C.Parent is System.Windows.Forms.ScrollableControl)
+			{
+				((ScrollableControl)(C.Parent)).DockPadding.All = 0;
+			};
 			// Setting the same style again recomputes the parent's dock padding for the new Dock
 			// value.
 			SetBorder3DStyle(Sender, GetBorder3DStyle(Sender));
@@ -213,9 +220,8 @@ namespace Visibles
 		public System.Drawing.Color TweakColor(System.Drawing.Color Color, int Delta)
 		{
 			System.Drawing.Color AResult;
-			// Each channel is capped at 255; with a negative Delta a channel can go below 0, which
-			// FromArgb rejects.
-			AResult = System.Drawing.Color.FromArgb(Color.A, System.Math.Min(Color.R + Delta, 255), System.Math.Min(Color.G + Delta, 255), System.Math.Min(Color.B + Delta, 255));
+			// Each channel is kept within 0..255, so a large Delta of either sign saturates.
+			AResult = System.Drawing.Color.FromArgb(Color.A, System.Math.Max(System.Math.Min(Color.R + Delta, 255), 0), System.Math.Max(System.Math.Min(Color.G + Delta, 255), 0), System.Math.Max(System.Math.Min(Color.B + Delta, 255), 0));
 			return AResult;
 		}
 
@@ -224,7 +230,7 @@ namespace Visibles
 		public System.Drawing.Color TweakColor(System.Drawing.Color Color, int RDelta, int GDelta, int BDelta)
 		{
 			System.Drawing.Color AResult;
-			AResult = System.Drawing.Color.FromArgb(Color.A, System.Math.Min(Color.R + RDelta, 255), System.Math.Min(Color.G + GDelta, 255), System.Math.Min(Color.B + BDelta, 255));
+			AResult = System.Drawing.Color.FromArgb(Color.A, System.Math.Max(System.Math.Min(Color.R + RDelta, 255), 0), System.Math.Max(System.Math.Min(Color.G + GDelta, 255), 0), System.Math.Max(System.Math.Min(Color.B + BDelta, 255), 0));
 			return AResult;
 		}
 
@@ -302,6 +308,9 @@ namespace Visibles
 			}
 			else
 			{
+				// A control that has a style already has its handlers, so setting a style again
+				// (or a Dock change at design time) changes only the style and the padding.
+				bool Registered = FBorder3DStyle.ContainsKey(C);
 				// Panels paint their own border, with dock padding so docked children don't cover
 				// it.
 				FBorder3DStyle[C] = Value;
@@ -310,8 +319,11 @@ namespace Visibles
 					// A null entry keeps ParentPaintHandler from drawing a second border around
 					// the panel.
 					Parents[C] = null;
-					C.Paint += (new System.Windows.Forms.PaintEventHandler((this.PaintHandler)));
-					C.Resize += (new System.EventHandler(this.ResizeHandler));
+					if (!Registered)
+					{
+						C.Paint += (new System.Windows.Forms.PaintEventHandler((this.PaintHandler)));
+						C.Resize += (new System.EventHandler(this.ResizeHandler));
+					};
 					P = ((Panel)(C));
 					switch (Value)
 					{
@@ -329,12 +341,15 @@ namespace Visibles
 				else
 				{
 					Parents[C] = C.Parent;
-					C.ParentChanged += (new System.EventHandler(this.ParentChangedHandler));
 					// DockChanged is hooked only in design mode, and the Adjust path unhooks it
 					// again.
-					if (C.Site != null && C.Site.DesignMode)
+					if (!Registered)
 					{
-						C.DockChanged += (new System.EventHandler(this.DockChangedHandler));
+						C.ParentChanged += (new System.EventHandler(this.ParentChangedHandler));
+						if (C.Site != null && C.Site.DesignMode)
+						{
+							C.DockChanged += (new System.EventHandler(this.DockChangedHandler));
+						};
 					};
 					if (C.Parent != null)
 					{
@@ -355,8 +370,11 @@ namespace Visibles
 							};
 							S.Invalidate();
 						};
-						C.Parent.Paint += (new System.Windows.Forms.PaintEventHandler((this.ParentPaintHandler)));
-						C.Parent.Resize += (new System.EventHandler(this.ParentResizeHandler));
+						if (!Registered)
+						{
+							C.Parent.Paint += (new System.Windows.Forms.PaintEventHandler((this.ParentPaintHandler)));
+							C.Parent.Resize += (new System.EventHandler(this.ParentResizeHandler));
+						};
 					};
 				};
 			};

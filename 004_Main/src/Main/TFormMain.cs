@@ -458,6 +458,10 @@ namespace Main
 				Options = FormOptions.Options;
 				if (this.ListAssemblies.Items.Count > 0 && FormOptions.RefreshRequired)
 				{
+					// Pending check changes are saved first, as Tweak does, so they are not lost
+					// when the rows are rebuilt from Options.
+					this.ItemNamespacesSave_Click(null, null);
+					this.ItemNamesSave_Click(null, null);
 					Cursor.Current = Cursors.WaitCursor;
 					// The ItemCheck handlers are detached while rows are rebuilt. Otherwise checks
 					// set by code would enable the Save items as if the user had made them. The
@@ -626,6 +630,7 @@ namespace Main
 							try
 							{
 								AAssembly = Assembly.LoadFrom(LFiles[i]);
+								AAssembly.GetTypes();
 							}
 							catch (BadImageFormatException)
 							{
@@ -634,6 +639,11 @@ namespace Main
 							catch (FileLoadException)
 							{
 								// cannot be loaded, skipped
+							}
+							catch (ReflectionTypeLoadException)
+							{
+								// its types cannot be read (a dependency is missing), skipped
+								AAssembly = null;
 							}
 							if (AAssembly != null)
 							{
@@ -1112,6 +1122,10 @@ namespace Main
 												this.GetSubitem(ItemPackage.SubItems, 1).Text = DelphiNamespaceName;
 												ItemPackage.ImageIndex = 2;
 											}
+											else
+											{
+												this.GetSubitem(ItemPackage.SubItems, 1).Text = "";
+											}
 										}
 										else
 										{
@@ -1248,10 +1262,13 @@ namespace Main
 										{
 											this.GetSubitem(Item.SubItems, 1).Text = this.Options.ClassPrefix + DelphiNamespaceName + ClassName;
 										}
-										// The name row records which assembly supplied it.
-										// WriteUnit and Tweak index ListAssemblies with this
-										// value.
-										Item.Tag = ListIndex;
+										// The name row records which assembly supplied it
+										// first. WriteUnit and Tweak index ListAssemblies with
+										// this value.
+										if (!Refresh)
+										{
+											Item.Tag = ListIndex;
+										}
 									}
 								}
 							}

@@ -86,6 +86,10 @@ namespace Visibles
 		}
 		internal void DockChangedHandler(Object Sender, EventArgs e)
 		{
+			Control C = (Control) Sender;
+			// An undocked control needs no room on its parent, so the padding it was given goes.
+			if (C.Dock == DockStyle.None && C.Parent is ScrollableControl)
+				((ScrollableControl) C.Parent).DockPadding.All = 0;
 			// Setting the same style again redoes the parent's dock padding for the new Dock
 			// value.
 			SetBorder3DStyle(Sender, GetBorder3DStyle(Sender));
@@ -273,14 +277,20 @@ namespace Visibles
 			}
 			else
 			{
+				// A control that has a style already has its handlers, so setting a style again
+				// (or a Dock change at design time) changes only the style and the padding.
+				bool Registered = FBorder3DStyle.ContainsKey(C);
 				FBorder3DStyle[C] = Value;
 				if (C is Panel)
 				{
 					// The key is kept with a null value, so ParentPaintHandler skips this Panel
 					// and does not draw its border twice.
 					Parents[C] = null;
-					C.Paint += new PaintEventHandler(this.PaintHandler);
-					C.Resize += new EventHandler(this.ResizeHandler);
+					if (!Registered)
+					{
+						C.Paint += new PaintEventHandler(this.PaintHandler);
+						C.Resize += new EventHandler(this.ResizeHandler);
+					}
 					Panel P = (Panel) C;
 					switch (Value)
 					{
@@ -310,10 +320,13 @@ namespace Visibles
 				{
 					// The parent is recorded so ParentChangedHandler can later detach from it.
 					Parents[C] = C.Parent;
-					C.ParentChanged += new EventHandler(this.ParentChangedHandler);
-					// Dock changes are only tracked while the control is sited in a designer.
-					if (C.Site != null && C.Site.DesignMode)
-						C.DockChanged += new EventHandler(this.DockChangedHandler);
+					if (!Registered)
+					{
+						C.ParentChanged += new EventHandler(this.ParentChangedHandler);
+						// Dock changes are only tracked while the control is sited in a designer.
+						if (C.Site != null && C.Site.DesignMode)
+							C.DockChanged += new EventHandler(this.DockChangedHandler);
+					}
 					if (C.Parent != null)
 					{
 						if (C.Parent is ScrollableControl && C.Dock != DockStyle.None)
@@ -340,10 +353,12 @@ namespace Visibles
 							}
 							((Control) S).Invalidate();
 						}
-						// Handlers are added without a check, so setting a style again adds them
-						// to the same parent once more.
-						C.Parent.Paint += new PaintEventHandler(this.ParentPaintHandler);
-						C.Parent.Resize += new EventHandler(this.ParentResizeHandler);
+						// Each bordered child hooks its parent once.
+						if (!Registered)
+						{
+							C.Parent.Paint += new PaintEventHandler(this.ParentPaintHandler);
+							C.Parent.Resize += new EventHandler(this.ParentResizeHandler);
+						}
 					}
 				}
 			}

@@ -54,10 +54,16 @@ namespace Invisibles {
     public TExceptionHandler() {
 
       // Subscribing in the constructor hooks both error sources for the whole application; every
-      // instance adds its own pair of handlers, and nothing here removes them.
+      // instance adds its own pair of handlers, and Dispose removes them.
       AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(UnhandledExceptionHandler);
       Application.ThreadException += new ThreadExceptionEventHandler(ThreadExceptionHandler);
 
+    }
+
+    protected override void Dispose(bool Disposing) {
+      AppDomain.CurrentDomain.UnhandledException -= new UnhandledExceptionEventHandler(UnhandledExceptionHandler);
+      Application.ThreadException -= new ThreadExceptionEventHandler(ThreadExceptionHandler);
+      base.Dispose(Disposing);
     }
 
     internal void ThreadExceptionHandler(object sender, ThreadExceptionEventArgs e) {
@@ -82,7 +88,7 @@ namespace Invisibles {
           // The thread exception is wrapped as the ExceptionObject of an
           // UnhandledExceptionEventArgs, never terminating, so one OnError handler serves both
           // sources.
-          FOnError(sender, new UnhandledExceptionEventArgs(e, false));
+          FOnError(sender, new UnhandledExceptionEventArgs(e.Exception, false));
         }
       }
 

@@ -242,9 +242,17 @@ namespace SetsDialog
 			try
 			{
 				// The set is added and saved before the combo gets the name, so a failed save
-				// leaves the name out of the list.
+				// leaves the name out of the list, and the set is taken back out of the sets.
 				OptionsSets.Item.Add(Clone);
-				OptionsSets.StoreTo(ProjectSetsPath(FProjectPath));
+				try
+				{
+					OptionsSets.StoreTo(ProjectSetsPath(FProjectPath));
+				}
+				catch
+				{
+					OptionsSets.Item.Remove(Clone);
+					throw;
+				}
 				ComboSetsNames.SelectedIndex = ComboSetsNames.Items.Add(Clone.Name);
 				EnableBtns();
 			}
@@ -271,11 +279,20 @@ namespace SetsDialog
 					OptionsSets.LastActivated = "";
 					FCurrentSetName = "";
 				}
+				object Deleted = OptionsSets.Item[ComboSetsNames.SelectedIndex];
 				OptionsSets.Item.RemoveAt(ComboSetsNames.SelectedIndex);
-				OptionsSets.StoreTo(ProjectSetsPath(FProjectPath));
+				try
+				{
+					OptionsSets.StoreTo(ProjectSetsPath(FProjectPath));
+				}
+				catch
+				{
+					OptionsSets.Item.Insert(ComboSetsNames.SelectedIndex, Deleted);
+					throw;
+				}
 
 				// SelectedIndex is read before the combo item is removed; the store to disk
-				// happens first, so a failed save leaves the combo unchanged.
+				// happens first, so a failed save leaves the combo and the sets unchanged.
 				ComboSetsNames.Items.RemoveAt(ComboSetsNames.SelectedIndex);
 				ComboSetsNames.Text = "";
 				EnableBtns();
@@ -311,7 +328,16 @@ namespace SetsDialog
 				Options.ModifyAsRelease(Release);
 				OptionsSets.Item.Add(Debug);
 				OptionsSets.Item.Add(Release);
-				OptionsSets.StoreTo(ProjectSetsPath(FProjectPath));
+				try
+				{
+					OptionsSets.StoreTo(ProjectSetsPath(FProjectPath));
+				}
+				catch
+				{
+					OptionsSets.Item.Remove(Debug);
+					OptionsSets.Item.Remove(Release);
+					throw;
+				}
 				ComboSetsNames.SelectedIndex = ComboSetsNames.Items.Add(Debug.Name);
 				ComboSetsNames.Items.Add(Release.Name);
 				EnableBtns();
