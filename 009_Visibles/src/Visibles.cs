@@ -477,9 +477,9 @@ namespace Visibles
                 System.Windows.Forms.Control Ctl;
                 // Every control with a border is a key in FBorder3DStyle, so walking its keys
                 // reaches every subscription made by SetBorder3DStyle.
-                System.Collections.IEnumerator __enum1 = ((System.Collections.IEnumerable)(FBorder3DStyle.Keys)).GetEnumerator();
-                while (__enum1.MoveNext()) {
-                    Ctl = ((System.Windows.Forms.Control)(__enum1.Current));
+                System.Collections.IEnumerator Enumerator = FBorder3DStyle.Keys.GetEnumerator();
+                while (Enumerator.MoveNext()) {
+                    Ctl = ((System.Windows.Forms.Control)(Enumerator.Current));
                     // Removing a handler that was never added does nothing, so panel and non-panel
                     // controls can be unhooked the same way.
                     Ctl.Paint -= new System.Windows.Forms.PaintEventHandler(PaintHandler);
