@@ -517,11 +517,11 @@ namespace Visibles
 
          public bool CanExtend(object Extendee)
          {
-            bool __result;
+            bool Result;
             // Forms and the extender itself are left out, so only ordinary child controls show the
             // Border3DStyle property.
-            __result = (Extendee is System.Windows.Forms.Control) && !(Extendee is System.Windows.Forms.Form) && !(Extendee is TBorderExtender);
-            return __result;
+            Result = (Extendee is System.Windows.Forms.Control) && !(Extendee is System.Windows.Forms.Form) && !(Extendee is TBorderExtender);
+            return Result;
          }
 
         [
@@ -530,21 +530,21 @@ namespace Visibles
         ]
         public System.Windows.Forms.Border3DStyle GetBorder3DStyle(object Ctl)
         {
-            System.Windows.Forms.Border3DStyle __result;
+            System.Windows.Forms.Border3DStyle Result;
             // A control that is not in the table returns null here and so reads as Adjust; an
             // argument that is not a Control throws InvalidCastException.
-            object tempVar1 = FBorder3DStyle[((System.Windows.Forms.Control)(Ctl))];
-            if (tempVar1 != null)
+            object Stored = FBorder3DStyle[((System.Windows.Forms.Control)(Ctl))];
+            if (Stored != null)
             {
-               __result = (System.Windows.Forms.Border3DStyle)(tempVar1);
+               Result = (System.Windows.Forms.Border3DStyle)(Stored);
             }
 
             else
             {
-               __result = System.Windows.Forms.Border3DStyle.Adjust;
+               Result = System.Windows.Forms.Border3DStyle.Adjust;
             }
 
-            return __result;
+            return Result;
         }
 
         public void SetBorder3DStyle(object Ctl, System.Windows.Forms.Border3DStyle Value)
