@@ -8,8 +8,3 @@ public static class Splash {
 }
 
 }
-
-namespace Invisibles {
-  using Invisibles.Units;
-
-}

@@ -35,8 +35,3 @@ public static class VersionInfo {
 }
 
 }
-
-namespace Invisibles {
-  using Invisibles.Units;
-
-}
