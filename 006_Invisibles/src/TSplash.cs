@@ -193,7 +193,7 @@ namespace Invisibles
 				{
 					FSplashForm.Opacity = 1;
 				}			
-				this.SplashThread = new Thread((ThreadStart) (this.ShowForm));
+				this.SplashThread = new Thread(this.ShowForm);
 				// A background thread does not keep the process alive if the main program ends
 				// while the splash is open.
 				this.SplashThread.IsBackground = true;
