@@ -104,12 +104,12 @@ namespace IDEPlugin
     {
       // For codes 7, 8 and 1 the configured shortcut is set again on the Check item, unless it is
       // Keys.None.
-      if ((int)Args.NotifyCode == 7 || (int)Args.NotifyCode == 8 || (int)Args.NotifyCode == 1)
+      if (Args.NotifyCode == OTAFileNotification.ofnPackageInstalled || Args.NotifyCode == OTAFileNotification.ofnPackageUninstalled || Args.NotifyCode == OTAFileNotification.ofnFileOpened)
       {
         if (Options.ItemCheckShortcut != Keys.None)
           MenuItemCheck.Shortcut = KeyToShortCut(Options.ItemCheckShortcut);
       }
-      else if ((int)Args.NotifyCode == 9 && MenuItemDynamicEnabled.Checked && MenuItemCheck.Checked)
+      else if (Args.NotifyCode == OTAFileNotification.ofnActiveProjectChanged && MenuItemDynamicEnabled.Checked && MenuItemCheck.Checked)
       {
         MenuItemCheck.Checked = false;
         IOTAEnvironmentOptions EnvironmentOptions = OTAService.EnvironmentOptions;
@@ -184,13 +184,13 @@ namespace IDEPlugin
       MainMenuService = (IOTAMainMenuService)Borland.Studio.ToolsAPI.BorlandIDE.GetService(typeof(IOTAMainMenuService));
       // DEInsightItem is added next to ProjectCompileItem; the other two items are added under it
       // by name, so it must exist first.
-      MainMenuItem = MainMenuService.AddMenuItem("ProjectCompileItem", (OTAMenuItemLocation)0, "DEInsightItem", "&Dynamic Error Insight");
+      MainMenuItem = MainMenuService.AddMenuItem("ProjectCompileItem", OTAMenuItemLocation.otamlBefore, "DEInsightItem", "&Dynamic Error Insight");
       MainMenuItem.Category = "Project";
-      MenuItemDynamicEnabled = MainMenuService.AddMenuItem("DEInsightItem", (OTAMenuItemLocation)2, "DEInsightDynamicEnableItem", "&Dynamic Mode Enable");
+      MenuItemDynamicEnabled = MainMenuService.AddMenuItem("DEInsightItem", OTAMenuItemLocation.otamlChild, "DEInsightDynamicEnableItem", "&Dynamic Mode Enable");
       MenuItemDynamicEnabled.Category = "Project";
       MenuItemDynamicEnabled.Checked = Options.DynamicEnabledDefault;
       // Uses the first image in the list, so the image stream must hold at least one image.
-      MenuItemCheck = MainMenuService.AddMenuItem("DEInsightItem", (OTAMenuItemLocation)2, "DEInsightCheckItem", "&Check", (ImageList.Images[0] as System.Drawing.Bitmap).GetHbitmap());
+      MenuItemCheck = MainMenuService.AddMenuItem("DEInsightItem", OTAMenuItemLocation.otamlChild, "DEInsightCheckItem", "&Check", (ImageList.Images[0] as System.Drawing.Bitmap).GetHbitmap());
       MenuItemCheck.Category = "Project";
       ShutdownWizard = new TShutdownWizard();
       OTAService = (IOTAService)Borland.Studio.ToolsAPI.BorlandIDE.GetService(typeof(IOTAService));
