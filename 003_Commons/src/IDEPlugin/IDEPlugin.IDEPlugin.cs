@@ -136,8 +136,8 @@ namespace IDEPlugin
     }
     private void OnMenuExecutedCheck(object Sender, EventArgs Args)
     {
+      int Limit;
       int I;
-      int S;
       // The check mark is flipped first, and its new state is written to the IDE option and the
       // tray.
       MenuItemCheck.Checked = !MenuItemCheck.Checked;
@@ -147,14 +147,14 @@ namespace IDEPlugin
       IOTAModule CurrentModule = ModuleServices.CurrentModule;
       if (CurrentModule != null)
       {
-        S = 0;
-        I = CurrentModule.ModuleFileCount - 1;
-        if (I >= S)
+        I = 0;
+        Limit = CurrentModule.ModuleFileCount - 1;
+        if (Limit >= I)
         {
-          I++;
+          Limit++;
           do
           {
-            IOTAEditor Current = CurrentModule.ModuleFileEditors(S);
+            IOTAEditor Current = CurrentModule.ModuleFileEditors(I);
             if (Current is IOTASourceEditor)
             {
               IOTASourceEditor SourceEditor = (Current as IOTASourceEditor);
@@ -163,9 +163,9 @@ namespace IDEPlugin
               SourceEditor.MarkModified();
               break;
             }
-            S++;
+            I++;
           }
-          while (S != I);
+          while (I != Limit);
         }
       }
     }
