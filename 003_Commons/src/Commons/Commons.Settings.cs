@@ -33,63 +33,63 @@ namespace Commons
     {
       // FileMode.Create truncates an existing file, so a failed serialize can leave it partly
       // written.
-      Stream run_Stream = new FileStream(FileName, FileMode.Create);
+      Stream Output = new FileStream(FileName, FileMode.Create);
       try
       {
-        StoreTo(run_Stream);
+        StoreTo(Output);
       }
       finally
       {
-        run_Stream.Close();
-        Borland.Delphi.TObjectHelper.Free(run_Stream);
+        Output.Close();
+        Borland.Delphi.TObjectHelper.Free(Output);
       }
     }
     public void StoreTo(System.Xml.XmlDocument Node)
     {
-      Stream run_Stream = new MemoryStream();
+      Stream Buffer = new MemoryStream();
       try
       {
-        StoreTo(run_Stream);
+        StoreTo(Buffer);
         // Rewind so the document loads the XML just written instead of reading from the end of the
         // stream.
-        run_Stream.Position = 0;
+        Buffer.Position = 0;
         // Clears the document first so it holds only the freshly stored settings.
         Node.RemoveAll();
-        Node.Load(run_Stream);
+        Node.Load(Buffer);
       }
       finally
       {
-        run_Stream.Close();
-        Borland.Delphi.TObjectHelper.Free(run_Stream);
+        Buffer.Close();
+        Borland.Delphi.TObjectHelper.Free(Buffer);
       }
     }
     [TMethod(4u)]
     public static object LoadFrom(TSettingsObject.__AliasType0 Self, Stream Stream)
     {
-      XmlSerializer run_Serializer = new XmlSerializer(ClassInfo(Self));
-      System.Xml.XmlReaderSettings run_Settings = new System.Xml.XmlReaderSettings();
+      XmlSerializer Serializer = new XmlSerializer(ClassInfo(Self));
+      System.Xml.XmlReaderSettings ReaderSettings = new System.Xml.XmlReaderSettings();
       // DTDs are ignored and no resolver is set, so a settings file cannot pull in external
       // entities or documents.
-      run_Settings.DtdProcessing = System.Xml.DtdProcessing.Ignore;
-      run_Settings.XmlResolver = null;
-      TSettingsObject result = (TSettingsObject)run_Serializer.Deserialize(System.Xml.XmlReader.Create(Stream, run_Settings));
+      ReaderSettings.DtdProcessing = System.Xml.DtdProcessing.Ignore;
+      ReaderSettings.XmlResolver = null;
+      TSettingsObject result = (TSettingsObject)Serializer.Deserialize(System.Xml.XmlReader.Create(Stream, ReaderSettings));
       // Keep the serializer so a later StoreTo or Clone on the result reuses it.
-      result.Serializer = run_Serializer;
+      result.Serializer = Serializer;
       return result;
     }
     [TMethod(4u)]
     public static object LoadFrom(TSettingsObject.__AliasType0 Self, [In] string FileName)
     {
       // Opens read-only; a missing file throws FileNotFoundException and nothing is returned.
-      Stream run_Stream = new FileStream(FileName, FileMode.Open, FileAccess.Read);
+      Stream Input = new FileStream(FileName, FileMode.Open, FileAccess.Read);
       try
       {
-        return LoadFrom(Self, run_Stream);
+        return LoadFrom(Self, Input);
       }
       finally
       {
-        run_Stream.Close();
-        Borland.Delphi.TObjectHelper.Free(run_Stream);
+        Input.Close();
+        Borland.Delphi.TObjectHelper.Free(Input);
       }
     }
     [TMethod(4u)]
@@ -103,9 +103,9 @@ namespace Commons
     {
       // This overload reads straight from the node and does not apply the DTD and resolver
       // settings used by the stream overload.
-      XmlSerializer run_Serializer = new XmlSerializer(ClassInfo(Self));
-      TSettingsObject result = (TSettingsObject)run_Serializer.Deserialize(new System.Xml.XmlNodeReader(Node));
-      result.Serializer = run_Serializer;
+      XmlSerializer Serializer = new XmlSerializer(ClassInfo(Self));
+      TSettingsObject result = (TSettingsObject)Serializer.Deserialize(new System.Xml.XmlNodeReader(Node));
+      result.Serializer = Serializer;
       return result;
     }
     /// <summary>
@@ -114,13 +114,13 @@ namespace Commons
     /// </summary>
     public object Clone()
     {
-      MemoryStream run_Buffer = new MemoryStream();
-      StoreTo(run_Buffer);
-      run_Buffer.Position = 0;
+      MemoryStream Buffer = new MemoryStream();
+      StoreTo(Buffer);
+      Buffer.Position = 0;
       // Uses the serializer StoreTo just made or reused, so the copy has the same runtime type as
       // this object.
-      TSettingsObject result = (TSettingsObject)Serializer.Deserialize(run_Buffer);
-      Borland.Delphi.TObjectHelper.Free(run_Buffer);
+      TSettingsObject result = (TSettingsObject)Serializer.Deserialize(Buffer);
+      Borland.Delphi.TObjectHelper.Free(Buffer);
       return result;
     }
     [CLSCompliant(false)]
