@@ -6,7 +6,7 @@ namespace Options
 {
   public partial class TOptions
   {
-    public new partial class __AliasType2
+    public partial class __AliasType2
     {
       /// <summary>
       /// The class reference of TOptions, set by the metaclass's static constructor.

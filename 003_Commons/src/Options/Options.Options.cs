@@ -21,7 +21,7 @@ namespace Options
     public bool TrayAreaInjector;
     [CLSCompliant(false)]
     [System.Runtime.InteropServices.ComVisible(false)]
-    public new partial class __AliasType2 : Commons.TSettingsObject.__AliasType0
+    public partial class __AliasType2 : Commons.TSettingsObject.__AliasType0
     {
       public __AliasType2()
       {
