@@ -53,16 +53,12 @@ namespace IDEPlugin {
 
 			public string IDString {
 				get {
-					string Result = default;
-					Result = "TIDEPlugin.Regionalize.TShutdownWizard";
-					return Result;
+					return "TIDEPlugin.Regionalize.TShutdownWizard";
 				}
 			}
 			public string Name {
 				get {
-					string Result = default;
-					Result = "IDEPlugin Regionalize ShutdownWizard";
-					return Result;
+					return "IDEPlugin Regionalize ShutdownWizard";
 				}
 			}
 			[BrowsableAttribute(false)]
@@ -251,7 +247,7 @@ namespace IDEPlugin {
 					  Writer.DeleteTo(EndPos);
 					  Writer.Insert(SelectionText);
 					  Writer.Close();
-					  ((IOTAEditor)Context.SourceEditor).MarkModified();
+					  Context.SourceEditor.MarkModified();
 				  }
 				  else {
 					  ShowError(ref Context,this,"Unreformattable text selection");
@@ -263,7 +259,7 @@ namespace IDEPlugin {
 			  catch (Exception) {
 				  ShowError(ref Context,this,"Unable to reformat the selected text");
 			  }
-			  ((IOTAEditor)Context.SourceEditor).Show();
+			  Context.SourceEditor.Show();
 		}
 
 		private void OnMenuExecutedAdd(object Sender,EventArgs Args) {
@@ -280,8 +276,7 @@ namespace IDEPlugin {
 		/// Converts a System.Windows.Forms.Keys value to an IDE menu shortcut
 		/// </summary>
 		private static int ToMenuShortcut(Keys ShortCut) {
-			int Result = default;
-			Result = 0;
+			int Result = 0;
 			// Modifier bits in the IDE shortcut format are Ctrl 0x4000, Shift 0x2000 and Alt
 			// 0x8000, combined with the bare key code. Example: Ctrl+Shift+R gives
 			// 0x4000|0x2000|0x52 = 0x6052.
@@ -403,7 +398,7 @@ namespace IDEPlugin {
 							StringBuilder.Append(LeadingWhitespace + string.Format(OpenRegion,new Object[] {Line}));
 						}
 						else {
-							StringBuilder = StringBuilder.Append(LeadingWhitespace + Cloze);
+							StringBuilder.Append(LeadingWhitespace + Cloze);
 						}
 						if (TextIsBlockComment) {
 							StringBuilder.Append('{');
@@ -422,9 +417,9 @@ namespace IDEPlugin {
 					else {
 						// Without a leading comment, the directive goes on its own line with no
 						// title, and the first line is kept below it.
-						StringBuilder = StringBuilder.Append(LeadingWhitespace + Cloze);
+						StringBuilder.Append(LeadingWhitespace + Cloze);
 						StringBuilder.Append(Environment.NewLine);
-						StringBuilder.Append(((string)Lines[0]));
+						StringBuilder.Append(Lines[0]);
 						StringBuilder.Append(Environment.NewLine);
 					}
 					for (I = 1; I <= Lines.Count - 2; I++) {
@@ -434,13 +429,13 @@ namespace IDEPlugin {
 					if (TextIsBlockComment | TextIsComment) {
 						// For a comment selection, the endregion directive is joined to the last
 						// line right after the comment closer, so the line count stays the same.
-						StringBuilder = StringBuilder.Append(((string)Lines[Lines.Count - 1]) + CloseRegionText);
+						StringBuilder.Append(((string)Lines[Lines.Count - 1]) + CloseRegionText);
 						StringBuilder.Append(Environment.NewLine);
 					}
 					else {
 						StringBuilder.Append(Lines[Lines.Count - 1]);
 						StringBuilder.Append(Environment.NewLine);
-						StringBuilder = StringBuilder.Append(LeadingWhitespace + CloseRegionText);
+						StringBuilder.Append(LeadingWhitespace + CloseRegionText);
 						StringBuilder.Append(Environment.NewLine);
 					}
 					SelectedText = StringBuilder.ToString();
@@ -530,9 +525,9 @@ namespace IDEPlugin {
 		  private static void ShowError(ref EditorContext Context, [System.Runtime.InteropServices.In] TIDEPlugin Self, string Message)
 		  {
 			  Self.OTAMessageService.AddToolMessage("",Message,"Regionalize",0,0);
-			  Self.OTAMessageService.ShowMessageView((IOTAMessageGroup)null);
+			  Self.OTAMessageService.ShowMessageView(null);
 			  if (Context.SourceEditor != null) {
-				  ((IOTAEditor)Context.SourceEditor).Show();
+				  Context.SourceEditor.Show();
 			  }
 		  }
 		#endregion
