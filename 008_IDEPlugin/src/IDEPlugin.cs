@@ -166,8 +166,8 @@ namespace IDEPlugin {
 			  IOTAEditView View;
 			  IOTAFileReader Reader;
 			  IOTAFileWriter Writer;
-			  OTACharPos Limit;
-			  OTACharPos Temp;
+			  OTACharPos Start;
+			  OTACharPos After;
 			  int StartPos;
 			  int EndPos;
 			  bool IsDelphi;
@@ -214,18 +214,18 @@ namespace IDEPlugin {
 				  return;
 			  }
 			  try {
-				  Limit = Context.SourceEditor.BlockStart;
-				  Temp = Context.SourceEditor.BlockAfter;
+				  Start = Context.SourceEditor.BlockStart;
+				  After = Context.SourceEditor.BlockAfter;
 				  // Widens the selection to whole lines. The start moves to column 0, and an end
 				  // inside a line moves to column 0 of the next line. A selection ending at column
 				  // 0 already ends on a whole line, so it is left as is.
-				  Limit.CharIndex = 0;
-				  if (Temp.CharIndex > 0) {
-					  Temp.CharIndex = 0;
-					  Temp.Line = Temp.Line + 1;
+				  Start.CharIndex = 0;
+				  if (After.CharIndex > 0) {
+					  After.CharIndex = 0;
+					  After.Line = After.Line + 1;
 				  }
-				  StartPos = View.CharPosToPos(Limit);
-				  EndPos = View.CharPosToPos(Temp);
+				  StartPos = View.CharPosToPos(Start);
+				  EndPos = View.CharPosToPos(After);
 				  // The span must be longer than one character. An empty or single-character span
 				  // leaves nothing to rewrite once the trailing line break is held back.
 				  if (EndPos - StartPos - 1 > 0) {
@@ -296,7 +296,7 @@ namespace IDEPlugin {
 
 		private static void ToggleRegionDirective(ref string SelectedText,bool Add,bool IsDelphi) {
 			string Open;
-			string Cloze;
+			string UntitledRegion;
 			string OpenRegion;
 			string CloseRegion;
 			string CloseRegionText;
@@ -315,14 +315,14 @@ namespace IDEPlugin {
 			
 			if (IsDelphi) {
 				Open = "{$region";
-				Cloze = "{$region}";
+				UntitledRegion = "{$region}";
 				OpenRegion = "{{$region '{0}'}}";
 				CloseRegion = "{$endregion";
 				CloseRegionText = "{$endregion}";
 			}
 			else {
 				Open = "#region";
-				Cloze = Open;
+				UntitledRegion = Open;
 				OpenRegion = "#region {0}";
 				CloseRegion = "#endregion";
 				CloseRegionText = CloseRegion;
@@ -398,7 +398,7 @@ namespace IDEPlugin {
 							StringBuilder.Append(LeadingWhitespace + string.Format(OpenRegion,new Object[] {Line}));
 						}
 						else {
-							StringBuilder.Append(LeadingWhitespace + Cloze);
+							StringBuilder.Append(LeadingWhitespace + UntitledRegion);
 						}
 						if (TextIsBlockComment) {
 							StringBuilder.Append('{');
@@ -417,7 +417,7 @@ namespace IDEPlugin {
 					else {
 						// Without a leading comment, the directive goes on its own line with no
 						// title, and the first line is kept below it.
-						StringBuilder.Append(LeadingWhitespace + Cloze);
+						StringBuilder.Append(LeadingWhitespace + UntitledRegion);
 						StringBuilder.Append(Environment.NewLine);
 						StringBuilder.Append(Lines[0]);
 						StringBuilder.Append(Environment.NewLine);
@@ -462,7 +462,7 @@ namespace IDEPlugin {
 					}
 					// Any text after the bare opening token is taken as a title, and it is
 					// restored as a // comment. Example: "#region Helpers" becomes "//Helpers".
-					if (TextIsRegion && TrimmedLine.Substring(Cloze.Length) != "") {
+					if (TextIsRegion && TrimmedLine.Substring(UntitledRegion.Length) != "") {
 						TextIsLineComment = true;
 					}
 					else {
