@@ -139,13 +139,13 @@ namespace IDEPlugin
 			int Result = 0;
 			// Maps the Windows Forms modifier bits (Shift, Control, Alt) to the IDE shortcut
 			// modifier bits, then keeps the low 16-bit key code.
-			if ((((int)ShortCut) & 0x00020000) != 0)
+			if ((ShortCut & Keys.Control) != 0)
 				Result |= 0x4000;
-			if ((((int)ShortCut) & 0x00010000) != 0)
+			if ((ShortCut & Keys.Shift) != 0)
 				Result |= 0x2000;
-			if ((((int)ShortCut) & 0x00040000) != 0)
+			if ((ShortCut & Keys.Alt) != 0)
 				Result |= 0x8000;
-			ShortCut &= (System.Windows.Forms.Keys)0x0000FFFF;
+			ShortCut &= Keys.KeyCode;
 			Result |= System.Convert.ToInt32(ShortCut);
 			return Result;
 		}
