@@ -120,15 +120,15 @@ namespace NamespacesDialog
 		
 		private void TextType_TextChanged(object sender, EventArgs e)
 		{
-			string OUT;
+			string NamespaceList;
 			string[] namespaces;
 			
 			ComboNamespaces.Items.Clear();
 			// Lookup is case-insensitive because Hash stores upper-case keys; an unknown name
 			// gives null and an empty list.
-			OUT = ((TTypeList)TypeList).KnownTypeHash[TextType.Text.ToUpper()] as string;
-			if (!Equals(OUT, null)) {
-				namespaces = OUT.Split(',');
+			NamespaceList = ((TTypeList)TypeList).KnownTypeHash[TextType.Text.ToUpper()] as string;
+			if (!Equals(NamespaceList, null)) {
+				namespaces = NamespaceList.Split(',');
 				int TempNum2 = namespaces.Length - 1;
 				int I = 0;
 				if (I <= TempNum2) {
@@ -155,8 +155,8 @@ namespace NamespacesDialog
 				{
 				// Size and location are saved in static fields so the next dialog opens where this
 				// one was closed.
-				Size_1 = Size;
-				Location_1 = Location;
+				LastSize = Size;
+				LastLocation = Location;
 				if (components != null) {
 					components.Dispose();
 				}
@@ -171,7 +171,7 @@ namespace NamespacesDialog
 			
 			// A zero width means no dialog has been closed yet in this process, so the first one
 			// is centred; else OnLoad puts it where the last one was closed.
-			if (Equals(Size_1.Width , 0))
+			if (Equals(LastSize.Width , 0))
 				CenterToScreen();
 			BtnCopy.Enabled = false;
 		}
@@ -182,9 +182,9 @@ namespace NamespacesDialog
 		protected override void OnLoad(EventArgs e)
 		{
 			base.OnLoad(e);
-			if (!Equals(Size_1.Width , 0)) {
-				Size = Size_1;
-				Location = Location_1;
+			if (!Equals(LastSize.Width , 0)) {
+				Size = LastSize;
+				Location = LastLocation;
 			}
 		}
 		
@@ -205,8 +205,8 @@ namespace NamespacesDialog
 		private System.Windows.Forms.Button BtnCopy;
 		private System.Windows.Forms.Label LabelType;
 		private TextBox TextType;
-		private static Size Size_1;
-		private static Point Location_1;
+		private static Size LastSize;
+		private static Point LastLocation;
 		private TTypeList TypeList;
 	}
 }
