@@ -167,10 +167,9 @@ namespace IDEPlugin
 			string[] Units;
 			System.String Unit;
 			bool UsesFound = false;
-			string Text = SelectedText;
 			// Splitting on white space, comma and semicolon leaves empty pieces between separators.
 			// Those are dropped below, so "uses A, B;" gives the units A and B.
-			Units = Text.Split(new char[] { ' ', '\t', '\r', '\n', ',', ';' });
+			Units = SelectedText.Split(new char[] { ' ', '\t', '\r', '\n', ',', ';' });
 			for (i = 0; i < Units.Length; i++)
 			{
 				Unit = Units[i].Trim();
@@ -482,9 +481,8 @@ namespace IDEPlugin
 			// The tray COM object is released before the menu items and handlers go away. The
 			// release result is not used.
 			TrayArea.RemovePanel(TrayAreaPanel);
-			int ReleaseResult;
 			object TrayAreaObject = TrayArea;
-			ReleaseResult = TMarshalHelper.ReleaseComObject(typeof(System.Runtime.InteropServices.Marshal), ref TrayAreaObject);
+			TMarshalHelper.ReleaseComObject(typeof(System.Runtime.InteropServices.Marshal), ref TrayAreaObject);
 			TrayArea = TrayAreaObject as TrayAreaInjector.ITrayArea;
 			MainMenuService.RemoveMenuItem("PUsesReformatUsesItem");
 			MainMenuService.RemoveMenuItem("PUsesReformatIntUsesItem");

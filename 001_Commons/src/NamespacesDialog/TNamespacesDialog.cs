@@ -126,7 +126,7 @@ namespace NamespacesDialog
 			ComboNamespaces.Items.Clear();
 			// Lookup is case-insensitive because Hash stores upper-case keys; an unknown name
 			// gives null and an empty list.
-			NamespaceList = ((TTypeList)TypeList).KnownTypeHash[TextType.Text.ToUpper()] as string;
+			NamespaceList = TypeList.KnownTypeHash[TextType.Text.ToUpper()] as string;
 			if (!Equals(NamespaceList, null)) {
 				namespaces = NamespaceList.Split(',');
 				int TempNum2 = namespaces.Length - 1;
