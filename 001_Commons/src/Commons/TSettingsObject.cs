@@ -40,30 +40,30 @@ namespace Commons
 		/// </summary>
 		public void StoreTo([In] string FileName)
 		{
-			System.IO.Stream V = new System.IO.FileStream(FileName, System.IO.FileMode.Create);
+			System.IO.Stream Stream = new System.IO.FileStream(FileName, System.IO.FileMode.Create);
 			try {
-				StoreTo(V);
+				StoreTo(Stream);
 			} finally {
-				V.Close();
-				TObjectHelper.Free(V);
+				Stream.Close();
+				TObjectHelper.Free(Stream);
 			}
 		}
 
 		public void StoreTo(System.Xml.XmlDocument Node)
 		{
-			System.IO.Stream V = new System.IO.MemoryStream();
+			System.IO.Stream Stream = new System.IO.MemoryStream();
 			try {
-				StoreTo(V);
+				StoreTo(Stream);
 				// Rewind before loading, or the document would read from the end of the stream and
 				// get nothing.
-				V.Seek(0, System.IO.SeekOrigin.Begin);
+				Stream.Seek(0, System.IO.SeekOrigin.Begin);
 				// Existing content is cleared so the document holds only the freshly serialized
 				// object.
 				Node.RemoveAll();
-				Node.Load(V);
+				Node.Load(Stream);
 			} finally {
-				V.Close();
-				TObjectHelper.Free(V);
+				Stream.Close();
+				TObjectHelper.Free(Stream);
 			}
 		}
 		
