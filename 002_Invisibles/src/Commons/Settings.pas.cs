@@ -37,7 +37,7 @@ namespace Commons
 			finally
 			{
 				StoreStream.Close();
-				((IDisposable)StoreStream).Dispose();
+				StoreStream.Dispose();
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace Commons
 			finally
 			{
 				MemStream.Close();
-				((IDisposable)MemStream).Dispose();
+				MemStream.Dispose();
 			}
 		}
 		//~ Function TSettingsObject.LoadFrom
@@ -90,7 +90,7 @@ namespace Commons
 			finally
 			{
 				LoadStream.Close();
-				((IDisposable)LoadStream).Dispose();
+				LoadStream.Dispose();
 			}
 
 			return Result;
@@ -131,7 +131,7 @@ namespace Commons
 			// A deep copy made by a round trip through XML; only the state that gets serialized is
 			// copied. Serializer is set first by StoreTo or LoadFrom.
 			Result = Serializer.Deserialize(AStore);
-			((IDisposable)AStore).Dispose();
+			AStore.Dispose();
 			return Result;
 		}
 

@@ -188,7 +188,7 @@ namespace Visibles
 			{
 				// Every control that has a style has our handlers, so this walk unhooks all of
 				// them.
-				foreach (object Key in ((System.Collections.IEnumerable)(FBorder3DStyle.Keys)))
+				foreach (object Key in FBorder3DStyle.Keys)
 				{
 					C = ((System.Windows.Forms.Control)(Key));
 					C.Paint -= (new System.Windows.Forms.PaintEventHandler((this.PaintHandler)));
