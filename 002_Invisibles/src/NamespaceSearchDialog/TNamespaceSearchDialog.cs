@@ -627,7 +627,7 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     ListViewItem Item;
     StringReader SR;
     string Line, NamespaceName;
-    string[] CoNames;
+    string[] Namespaces;
     System.Collections.Generic.HashSet<string> Listed = new System.Collections.Generic.HashSet<string>();
 
     SR = new StringReader (this.Run(ExeName, Pars));
@@ -639,9 +639,9 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
           // several comma-separated namespaces adds one row per namespace.
           NamespaceName = this.TypeList.KnownTypeHash[Line.ToUpper()] as string;
           if(NamespaceName != null && Listed.Add(Line.ToUpper())) {
-            CoNames = NamespaceName.Split(',');
-            for(EnumIdx = 0; EnumIdx <= CoNames.GetUpperBound(0); ++EnumIdx) {
-              NamespaceName = CoNames[EnumIdx];
+            Namespaces = NamespaceName.Split(',');
+            for(EnumIdx = 0; EnumIdx <= Namespaces.GetUpperBound(0); ++EnumIdx) {
+              NamespaceName = Namespaces[EnumIdx];
               Item = ListResults.Items.Add (Line);
               Item.SubItems.Add(NamespaceName);
             }

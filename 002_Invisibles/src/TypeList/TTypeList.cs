@@ -10,7 +10,7 @@ using Commons;
 namespace TypeList
 {
 	/// <summary>
-	/// XML-stored list of "type,assembly" entries with a lookup by upper-cased type name.
+	/// XML-stored list of "type,namespace" entries with a lookup by upper-cased type name.
 	/// </summary>
 	[Borland.Delphi.TUnitNameAttribute("TypeList")]
 	public partial class TTypeList : TSettingsObject, System.IDisposable
@@ -25,7 +25,7 @@ namespace TypeList
 		private void Hash()
 		{
 			string[] Parts;
-			string AIn;
+			string Namespaces;
 			int C;
 			int I;
 			string Entry;
@@ -36,18 +36,18 @@ namespace TypeList
 				Entry = (string)(KnownTypes[I]);
 				// Each entry needs a comma, or Parts[1] throws. For "Foo,Bar" the key is "FOO".
 				Parts = Entry.Split(',');
-				AIn = (string)(KnownTypeHash[Parts[0].ToUpper()]);
-				if (AIn == null)
+				Namespaces = (string)(KnownTypeHash[Parts[0].ToUpper()]);
+				if (Namespaces == null)
 				{
 					KnownTypeHash[Parts[0].ToUpper()] = Parts[1];
 				}
 				else
 				{
-					// Only an assembly equal to one already listed is skipped.
-					if (Array.IndexOf(AIn.ToUpper().Split(','), Parts[1].ToUpper()) < 0)
+					// Only a namespace equal to one already listed is skipped.
+					if (Array.IndexOf(Namespaces.ToUpper().Split(','), Parts[1].ToUpper()) < 0)
 					{
-						// Newer assemblies go first, e.g. "B" then "A" gives "A,B".
-						KnownTypeHash[Parts[0].ToUpper()] = String.Concat(Parts[1], String.Concat(",", AIn));
+						// Newer namespaces go first, e.g. "B" then "A" gives "A,B".
+						KnownTypeHash[Parts[0].ToUpper()] = String.Concat(Parts[1], String.Concat(",", Namespaces));
 					};
 				};
 			};

@@ -253,12 +253,12 @@ namespace Visibles
 		public System.Windows.Forms.Border3DStyle GetBorder3DStyle(Object Ctl)
 		{
 			System.Windows.Forms.Border3DStyle Result;
-			Object AIn;
+			Object Style;
 			// Ctl must be a Control or the cast throws; a null key throws in the Hashtable.
-			AIn = FBorder3DStyle[((System.Windows.Forms.Control)(Ctl))];
-			if (AIn != null)
+			Style = FBorder3DStyle[((System.Windows.Forms.Control)(Ctl))];
+			if (Style != null)
 			{
-				Result = ((System.Windows.Forms.Border3DStyle)(AIn));
+				Result = ((System.Windows.Forms.Border3DStyle)(Style));
 			}
 			else
 			{
