@@ -77,13 +77,13 @@ namespace FrameList
 		{
 			// Setting ListViewItemSorter sorts the items at once; clearing it right after stops
 			// new items being re-sorted as they are added.
-			ListView FLV = ((ListView)sender);
-			FLV.BeginUpdate();
+			ListView List = ((ListView)sender);
+			List.BeginUpdate();
 			// Each click sorts ascending on that column only, so clicking the same column again
 			// never reverses the order.
-			FLV.ListViewItemSorter = new TListViewItemComparer(e.Column);
-			FLV.ListViewItemSorter = null;
-			FLV.EndUpdate();
+			List.ListViewItemSorter = new TListViewItemComparer(e.Column);
+			List.ListViewItemSorter = null;
+			List.EndUpdate();
 		}
 
 
