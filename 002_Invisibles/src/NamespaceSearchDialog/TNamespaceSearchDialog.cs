@@ -448,8 +448,7 @@ public class TNamespaceSearchDialog : System.Windows.Forms.Form {
     // The source is the selected rows of the current tab. It is captured before AddPage, because
     // AddPage moves the selection to the new tab.
     ListView List = (this.TabControl.SelectedTab.Controls[0] as TFrameList).ListResults;
-    Control Ctrl = this.AddPage(this.TextTarget.Text.Trim());
-    ListView Rslt = (Ctrl.Controls[0] as TFrameList).ListResults;
+    ListView Rslt = (this.AddPage(this.TextTarget.Text.Trim()).Controls[0] as TFrameList).ListResults;
     string FilePath = Path.GetTempFileName();
     StreamWriter SW;
     SW = new StreamWriter(FilePath);
