@@ -1043,7 +1043,7 @@ namespace Main
 			// Holds the namespace prefix decided for each namespace during this call. In refresh
 			// mode, each namespace row is therefore reconfigured at most once, and its prefix is
 			// reused for the rest of its types.
-			Hashtable NamespasePrefixes = new Hashtable();
+			Hashtable NamespacePrefixes = new Hashtable();
 			Types = AAssembly.GetTypes();
 			int cInt = 0;
 			idx = (Types != null?Types.Length:0) - 1;
@@ -1089,7 +1089,7 @@ namespace Main
 								}
 								// A namespace already listed, when refreshing or merging, gives
 								// its row, so its prefix is taken and its Tag extended.
-								if (NamespasePrefixes[NamespaceName.ToUpper()] == null)
+								if (NamespacePrefixes[NamespaceName.ToUpper()] == null)
 								{
 									ItemPackage = (ListViewItem) this.Namespaces[NamespaceName.ToUpper()];
 								}
@@ -1109,16 +1109,16 @@ namespace Main
 									{
 										ItemPackage.Checked = true;
 										ItemPackage.ImageIndex = 0;
-										Options.TKnownNamespace TempKnownNamespace = KnownNamespaces[NamespaceName.ToUpper()] as Options.TKnownNamespace;
-										if (TempKnownNamespace != null)
+										Options.TKnownNamespace KnownNamespace = KnownNamespaces[NamespaceName.ToUpper()] as Options.TKnownNamespace;
+										if (KnownNamespace != null)
 										{
-											ItemPackage.Checked = !TempKnownNamespace.Exclude;
-											if (!string.IsNullOrEmpty(TempKnownNamespace.Prefix))
+											ItemPackage.Checked = !KnownNamespace.Exclude;
+											if (!string.IsNullOrEmpty(KnownNamespace.Prefix))
 											{
 												// Dots are removed from a namespace prefix so that
 												// it can be joined into a Delphi identifier. For
 												// example, "Sys.Io" becomes "SysIo".
-												DelphiNamespaceName = TempKnownNamespace.Prefix.Replace(".", "");
+												DelphiNamespaceName = KnownNamespace.Prefix.Replace(".", "");
 												this.GetSubitem(ItemPackage.SubItems, 1).Text = DelphiNamespaceName;
 												ItemPackage.ImageIndex = 2;
 											}
@@ -1133,7 +1133,7 @@ namespace Main
 										}
 										// This Add runs only once per namespace key in one call,
 										// because ItemPackage is non-null only on the first hit.
-										NamespasePrefixes.Add(NamespaceName.ToUpper(), DelphiNamespaceName);
+										NamespacePrefixes.Add(NamespaceName.ToUpper(), DelphiNamespaceName);
 										if (ItemPackage.Checked)
 										{
 											this.GetSubitem(ItemPackage.SubItems, 2).Text = "1";
@@ -1157,7 +1157,7 @@ namespace Main
 									}
 									else
 									{
-										DelphiNamespaceName = (NamespasePrefixes[NamespaceName.ToUpper()] as string);
+										DelphiNamespaceName = (NamespacePrefixes[NamespaceName.ToUpper()] as string);
 									}
 									if (!Refresh)
 									{
@@ -1171,11 +1171,11 @@ namespace Main
 										// namespace prefix. Saving relies on image 1 to decide
 										// whether the custom name is persisted.
 										Item.ImageIndex = 0;
-										Options.TKnownType TempKnownType = KnownTypes[TypeName.ToUpper()] as Options.TKnownType;
-										if (TempKnownType != null)
+										Options.TKnownType KnownType = KnownTypes[TypeName.ToUpper()] as Options.TKnownType;
+										if (KnownType != null)
 										{
-											Item.Checked = !TempKnownType.Exclude;
-											DelphiName = TempKnownType.DelphiName;
+											Item.Checked = !KnownType.Exclude;
+											DelphiName = KnownType.DelphiName;
 											if (!string.IsNullOrEmpty(DelphiName))
 											{
 												Item.ImageIndex = 1;
@@ -1522,16 +1522,16 @@ namespace Main
 								idx++;
 								do
 								{
-									Options.TKnownNamespace TempNamespace = (Options.TKnownNamespace) XmlOptions.KnownNamespaces[aInt];
+									Options.TKnownNamespace KnownNamespace = (Options.TKnownNamespace) XmlOptions.KnownNamespaces[aInt];
 									// "x" marks an included entry and a blank marks an excluded
 									// one, so "x[0]=System.Xml Xml" means index 0 is included with
 									// prefix Xml.
 									S = "x";
-									if (TempNamespace.Exclude)
+									if (KnownNamespace.Exclude)
 									{
 										S = " ";
 									}
-									AWriter.WriteLine(string.Format(" {1}[{0}]={2} {3}", new object[]{aInt, S, TempNamespace.Name, TempNamespace.Prefix.Replace(".", "")}));
+									AWriter.WriteLine(string.Format(" {1}[{0}]={2} {3}", new object[]{aInt, S, KnownNamespace.Name, KnownNamespace.Prefix.Replace(".", "")}));
 									aInt++;
 								}
 								while(aInt != idx);
@@ -1545,13 +1545,13 @@ namespace Main
 								idx++;
 								do
 								{
-									Options.TKnownType TempTypes = (Options.TKnownType) XmlOptions.KnownTypes[aInt];
+									Options.TKnownType KnownType = (Options.TKnownType) XmlOptions.KnownTypes[aInt];
 									S = "x";
-									if (TempTypes.Exclude)
+									if (KnownType.Exclude)
 									{
 										S = " ";
 									}
-									AWriter.WriteLine(string.Format(" {1}[{0}]={2} {3}", new object[]{aInt, S, TempTypes.NETName, TempTypes.DelphiName}));
+									AWriter.WriteLine(string.Format(" {1}[{0}]={2} {3}", new object[]{aInt, S, KnownType.NETName, KnownType.DelphiName}));
 									aInt++;
 								}
 								while(aInt != idx);
@@ -1631,8 +1631,8 @@ namespace Main
 								idx++;
 								do
 								{
-									Options.TSystemExtraType strucTempTypes = (Options.TSystemExtraType) Self.Options.SystemExtraTypes[aInt];
-									S = string.Format("  {0} = {1};", new object[]{strucTempTypes.DelphiName, strucTempTypes.Definition});
+									Options.TSystemExtraType ExtraType = (Options.TSystemExtraType) Self.Options.SystemExtraTypes[aInt];
+									S = string.Format("  {0} = {1};", new object[]{ExtraType.DelphiName, ExtraType.Definition});
 									AWriter.WriteLine(S);
 									aInt++;
 								}
@@ -1670,20 +1670,20 @@ namespace Main
 				AWriter = new System.IO.StreamWriter(BFS);
 				try
 				{
-					string[] AAsm;
-					foreach (object TempString in e.CumulativeAssemblies.Keys)
+					string[] NamespaceNames;
+					foreach (string AssemblyLocation in e.CumulativeAssemblies.Keys)
 					{
-						AAsm = (e.CumulativeAssemblies[TempString] as string).Split(',');
-						AWriter.WriteLine(TempString as string);
+						NamespaceNames = (e.CumulativeAssemblies[AssemblyLocation] as string).Split(',');
+						AWriter.WriteLine(AssemblyLocation);
 						int cInt = 0;
-						idx = (AAsm != null?AAsm.Length:0) - 1;
+						idx = (NamespaceNames != null?NamespaceNames.Length:0) - 1;
 						aInt = cInt;
 						if (idx >= aInt)
 						{
 							idx++;
 							do
 							{
-								AWriter.WriteLine(string.Format("  //{0}", new object[]{AAsm[aInt]}));
+								AWriter.WriteLine(string.Format("  //{0}", new object[]{NamespaceNames[aInt]}));
 								aInt++;
 							}
 							while(aInt != idx);
@@ -1733,14 +1733,14 @@ namespace Main
 			}
 			// Interfaces come only from INames, because they have no rows. They are added under
 			// their short name with false.
-			foreach (object TempString in Self.INames.Values)
+			foreach (string InterfaceName in Self.INames.Values)
 			{
-				S = (string) TempString;
+				S = InterfaceName;
 				aInt = S.LastIndexOf('.');
 				S = S.Remove(aInt, S.Length - aInt);
 				if (string.Compare(S, Namespace, true) == 0)
 				{
-					S = (string) TempString;
+					S = InterfaceName;
 					e.TypeList.AddType(S.Substring(aInt + 1, S.Length - aInt - 1), Namespace, false);
 				}
 			}
@@ -1754,8 +1754,8 @@ namespace Main
 					idx++;
 					do
 					{
-						Options.TSystemExtraType strucTempTypes = (Options.TSystemExtraType) Self.Options.SystemExtraTypes[i];
-						e.TypeList.AddType(strucTempTypes.DelphiName, Namespace, false);
+						Options.TSystemExtraType ExtraType = (Options.TSystemExtraType) Self.Options.SystemExtraTypes[i];
+						e.TypeList.AddType(ExtraType.DelphiName, Namespace, false);
 						i++;
 					}
 					while(i != idx);
