@@ -877,14 +877,14 @@ namespace Main
 			this.ItemNamesCheckAll.Enabled = this.ListNames.Items.Count > 0;
 			this.ItemNamesUncheckAll.Enabled = this.ItemNamesCheckAll.Enabled;
 			// Tweak works on exactly one selected row, because its handler reads SelectedItems[0].
-			this.ItemNamesTweak.Enabled = (this.ItemNamesCheckAll.Enabled && this.ListNames.SelectedItems.Count == 1?1:0) != 0;
+			this.ItemNamesTweak.Enabled = this.ItemNamesCheckAll.Enabled && this.ListNames.SelectedItems.Count == 1;
 		}
 		
 		private void ContextMenuNamespaces_BeforePopup(System.Object sender, MenuPopupEventArgs e)
 		{
 			this.ItemNamespacesCheckAll.Enabled = this.ListNamespaces.Items.Count > 0;
 			this.ItemNamespacesUncheckAll.Enabled = this.ItemNamespacesCheckAll.Enabled;
-			this.ItemNamespacesTweak.Enabled = (this.ItemNamespacesCheckAll.Enabled && this.ListNamespaces.SelectedItems.Count == 1?1:0) != 0;
+			this.ItemNamespacesTweak.Enabled = this.ItemNamespacesCheckAll.Enabled && this.ListNamespaces.SelectedItems.Count == 1;
 		}
 		
 		private void ItemPrefixUnit_BeforePopup(System.Object sender, MenuPopupEventArgs e)
@@ -1003,7 +1003,7 @@ namespace Main
 				idx++;
 				do
 				{
-					List.Items[i].Checked = (Value && string.Compare(this.GetSubitem(List.Items[i].SubItems, 2).Text, "0") != 0?1:0) != 0;
+					List.Items[i].Checked = Value && string.Compare(this.GetSubitem(List.Items[i].SubItems, 2).Text, "0") != 0;
 					i++;
 				}
 				while(i != idx);
@@ -1437,7 +1437,7 @@ namespace Main
 					AWriter = new System.IO.StreamWriter(BFS);
 					try
 					{
-						AWriter.BaseStream.Seek((long)0, SeekOrigin.Begin);
+						AWriter.BaseStream.Seek(0, SeekOrigin.Begin);
 						AWriter.WriteLine(string.Format("unit {0};", new object[]{UnitName}));
 						AWriter.WriteLine("");
 						AWriter.WriteLine("interface");
