@@ -31,9 +31,9 @@ namespace Visibles
 		internal void PaintHandler(Object Sender, PaintEventArgs e)
 		{
 			Control CtlSender = (Control) Sender;
-			Border3DStyle Border = (Border3DStyle)(GetBorder3DStyle(CtlSender));
+			Border3DStyle Border = GetBorder3DStyle(CtlSender);
 			if (Border != Border3DStyle.Adjust)
-				ControlPaint.DrawBorder3D(e.Graphics, ((Control) Sender).ClientRectangle, Border);
+				ControlPaint.DrawBorder3D(e.Graphics, CtlSender.ClientRectangle, Border);
 		}
 		internal void ParentPaintHandler(Object Sender, PaintEventArgs e)
 		{
@@ -44,7 +44,7 @@ namespace Visibles
 				if (Ctl != null)
 				if (Parents[Ctl] != null)
 				{
-					Border3DStyle Border = (Border3DStyle)(GetBorder3DStyle(Ctl));
+					Border3DStyle Border = GetBorder3DStyle(Ctl);
 					if (Border != Border3DStyle.Adjust)
 					{
 						// The child's display rectangle is taken to screen coordinates and then
@@ -111,7 +111,7 @@ namespace Visibles
 					// The padding that made room for a docked child's border is cleared on the old
 					// parent.
 					S.DockPadding.All = 0;
-					((Control) S).Invalidate();
+					S.Invalidate();
 				}
 			}
 			if (C.Parent != null)
@@ -122,7 +122,7 @@ namespace Visibles
 					ScrollableControl S = (ScrollableControl) C.Parent;
 					// A docked child fills the parent, so the parent's padding must match the
 					// border width. Adjust gets 0, single-line styles 1, two-line styles 2.
-					switch ((Border3DStyle)(GetBorder3DStyle(C)))
+					switch (GetBorder3DStyle(C))
 					{
 						case Border3DStyle.Adjust:
 							S.DockPadding.All = 0;
@@ -141,7 +141,7 @@ namespace Visibles
 							S.DockPadding.All = 2;
 							break;
 					}
-					((Control) S).Invalidate();
+					S.Invalidate();
 				}
 				C.Parent.Paint += new PaintEventHandler(this.ParentPaintHandler);
 				C.Parent.Resize += new EventHandler(this.ParentResizeHandler);
@@ -235,7 +235,7 @@ namespace Visibles
 			Object Tmp = FBorder3DStyle[(Control)Ctl];
 			Border3DStyle Result;
 			if (Tmp != null)
-				Result = (Border3DStyle)((Border3DStyle) Tmp);
+				Result = (Border3DStyle) Tmp;
 			else
 				Result = Border3DStyle.Adjust;
 			return Result;
@@ -267,7 +267,7 @@ namespace Visibles
 						{
 							ScrollableControl S = (ScrollableControl) C.Parent;
 							S.DockPadding.All = 0;
-							((Control) S).Invalidate();
+							S.Invalidate();
 						}
 					}
 				}
@@ -351,7 +351,7 @@ namespace Visibles
 									S.DockPadding.All = 2;
 									break;
 							}
-							((Control) S).Invalidate();
+							S.Invalidate();
 						}
 						// Each bordered child hooks its parent once.
 						if (!Registered)
