@@ -1335,7 +1335,7 @@ namespace Main
 		/// Builds a type list from the checked namespaces and saves it under the given path. In
 		/// append mode, it first loads the existing file at that path and adds to it.
 		/// </summary>
-		private void GenerateTypeList(string StoreFolderPath, bool Append)
+		private void GenerateTypeList(string TypeListPath, bool Append)
 		{
 			TypeListAux TempAux;
 			if (!Append)
@@ -1344,7 +1344,7 @@ namespace Main
 			}
 			else
 			{
-				TempAux.TypeList = TypeList.TTypeList.Load(typeof(TypeList.TTypeList), StoreFolderPath);
+				TempAux.TypeList = TypeList.TTypeList.Load(typeof(TypeList.TTypeList), TypeListPath);
 			}
 			int aInt, idx;
 			string tempStatusText = this.StatusBarAssemblies.Text;
@@ -1368,7 +1368,7 @@ namespace Main
 				}
 				while(aInt != idx);
 			}
-				TempAux.TypeList.StoreTo(StoreFolderPath);
+				TempAux.TypeList.StoreTo(TypeListPath);
 			}
 			finally
 			{
