@@ -544,18 +544,18 @@ namespace Main{
 	}
 	private void GetProjectAppDataPaths(string ProjectPath, out string[] DataPaths){
 		int Index;
-		String Values = Path.GetFileNameWithoutExtension(ProjectPath);
+		String ProjectName = Path.GetFileNameWithoutExtension(ProjectPath);
 		String[] Paths = new String[2];
 		// The application data path ends in company, product and version, so cutting three
 		// segments leaves the per-user data root, which is then searched for a folder of the same
 		// project name.
 		Paths[Index=0] = CutPathTail(System.Windows.Forms.Application.LocalUserAppDataPath, 3);
-		Paths[Index] = FindSubDirectory(Paths[Index], Values);
+		Paths[Index] = FindSubDirectory(Paths[Index], ProjectName);
 		// Index only advances when a folder was found, so NewPaths holds just the found folders,
 		// in local then roaming order.
 		if(Paths[Index]!="")Index++;
 		Paths[Index] = CutPathTail(System.Windows.Forms.Application.UserAppDataPath, 3);
-		Paths[Index] = FindSubDirectory(Paths[Index], Values);
+		Paths[Index] = FindSubDirectory(Paths[Index], ProjectName);
 		if(Paths[Index]!="")Index++;
 		string[] NewPaths = new String[Index < 0 ? 0 : Index];
 		if(Index > 0 && Paths != null)
@@ -566,12 +566,12 @@ namespace Main{
 		string[] Directories = System.IO.Directory.GetDirectories(Path);
 		// A known directory is listed as a whole and not descended into; any other directory is
 		// filtered for files and searched recursively.
-		foreach(string KnowDirectory in Directories){
-			if(this.Options.IsKnowDirectory(KnowDirectory)){
-				this.AddDirectoryToList(KnowDirectory, IsChecked, false);
+		foreach(string SubDirectory in Directories){
+			if(this.Options.IsKnownDirectory(SubDirectory)){
+				this.AddDirectoryToList(SubDirectory, IsChecked, false);
 			}else{
-				this.AddFilesToList(KnowDirectory, IsChecked);
-				this.AddDirectoriesToListFrom(KnowDirectory, IsChecked);
+				this.AddFilesToList(SubDirectory, IsChecked);
+				this.AddDirectoriesToListFrom(SubDirectory, IsChecked);
 			}
 		}
 	}
@@ -618,11 +618,11 @@ namespace Main{
 		}
 	}
 	private void AddKnownDirectoriesToList(string Path, bool IsChecked){
-		string KnowDirectoryFull;
+		string KnownDirectoryPath;
 		if(this.Options.KnownDirectoryArray!=null)
-			foreach(string KnowDirectory in this.Options.KnownDirectoryArray){
-				KnowDirectoryFull = Path + System.IO.Path.DirectorySeparatorChar + KnowDirectory;
-				this.AddDirectoryToList(KnowDirectoryFull, IsChecked, false);
+			foreach(string KnownDirectory in this.Options.KnownDirectoryArray){
+				KnownDirectoryPath = Path + System.IO.Path.DirectorySeparatorChar + KnownDirectory;
+				this.AddDirectoryToList(KnownDirectoryPath, IsChecked, false);
 			}
 	}
 	private static String CutPathTail(String S, int TailN) {

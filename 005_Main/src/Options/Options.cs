@@ -44,7 +44,7 @@ namespace Options
 		}
 
 		/// <summary>True when the last folder name of Path is one of KnownDirectoryArray (any case).</summary>
-		public bool IsKnowDirectory(string Path)
+		public bool IsKnownDirectory(string Path)
 		{
 			string Name = System.IO.Path.GetFileName(Path);
 			foreach (string KnownDirectory in KnownDirectoryArray)
