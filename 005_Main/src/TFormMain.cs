@@ -387,9 +387,7 @@ namespace Main{
 		this.TextFilters.Text = this.Options.Filters;
 	}
 	private void CheckAppDataClear_Click(object sender, System.EventArgs e){
-		System.Windows.Forms.ListViewItem Item;
-		foreach(object ObjTmp in this.ListFile.Items){
-			Item = ObjTmp as System.Windows.Forms.ListViewItem;
+		foreach(System.Windows.Forms.ListViewItem Item in this.ListFile.Items){
 			if (Item.Tag!=null)
 				Item.Checked = this.CheckAppDataClear.Checked;
 		}
@@ -526,12 +524,10 @@ namespace Main{
 	private void GetProjectFiles(string ProjectPath, out string[] ProjectFiles){
 		BorlandProjectSettings.TBorlandProject Project = (BorlandProjectSettings.TBorlandProject)Commons.TSettingsObject.LoadFrom(BorlandProjectSettings.TBorlandProject.ClassRef.Instance, ProjectPath);
 		ProjectPath = System.IO.Path.GetDirectoryName(ProjectPath)+Path.DirectorySeparatorChar;
-		FD FileData;
 		string[] FilePaths = new String[(Project.DelphiDotNet.FileList!=null?Project.DelphiDotNet.FileList.Length:0)];
 		int FilePathIndex = 0;
 		if(Project.DelphiDotNet.FileList!=null)
-			foreach(FD FileDataLoopVar in Project.DelphiDotNet.FileList){
-				FileData = FileDataLoopVar;
+			foreach(FD FileData in Project.DelphiDotNet.FileList){
 				// Only entries with a file name and no container id are kept; FilePaths is sized
 				// for all entries and then trimmed to the FilePathIndex kept.
 				if(!string.IsNullOrEmpty(FileData.FileName) && string.IsNullOrEmpty(FileData.ContainerId))
@@ -613,16 +609,13 @@ namespace Main{
 	}
 	private void AddDirectoriesToList(string[] Paths, bool IsChecked, bool IsMarked){
 		for(int PathsIndex=0; PathsIndex < (Paths!=null ? Paths.Length : 0); PathsIndex++){
-			string path = Paths[PathsIndex];
-			AddDirectoryToList(path, IsChecked, IsMarked);
+			AddDirectoryToList(Paths[PathsIndex], IsChecked, IsMarked);
 		}
 	}
 	private void AddKnownDirectoriesToList(string Path, bool IsChecked){
-		string KnownDirectoryPath;
 		if(this.Options.KnownDirectoryArray!=null)
 			foreach(string KnownDirectory in this.Options.KnownDirectoryArray){
-				KnownDirectoryPath = Path + System.IO.Path.DirectorySeparatorChar + KnownDirectory;
-				this.AddDirectoryToList(KnownDirectoryPath, IsChecked, false);
+				this.AddDirectoryToList(Path + System.IO.Path.DirectorySeparatorChar + KnownDirectory, IsChecked, false);
 			}
 	}
 	private static String CutPathTail(String S, int TailN) {
