@@ -7,7 +7,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Borland.Delphi;
-using FD=BorlandProjectSettings.TFileInfo;
 using TD.SandBar;
 using Confirm;
 
@@ -527,7 +526,7 @@ namespace Main{
 		string[] FilePaths = new String[(Project.DelphiDotNet.FileList!=null?Project.DelphiDotNet.FileList.Length:0)];
 		int FilePathIndex = 0;
 		if(Project.DelphiDotNet.FileList!=null)
-			foreach(FD FileData in Project.DelphiDotNet.FileList){
+			foreach(BorlandProjectSettings.TFileInfo FileData in Project.DelphiDotNet.FileList){
 				// Only entries with a file name and no container id are kept; FilePaths is sized
 				// for all entries and then trimmed to the FilePathIndex kept.
 				if(!string.IsNullOrEmpty(FileData.FileName) && string.IsNullOrEmpty(FileData.ContainerId))
