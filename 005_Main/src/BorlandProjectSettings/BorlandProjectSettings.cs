@@ -24,7 +24,7 @@ namespace BorlandProjectSettings
 		[CLSCompliantAttribute(false)]
 		public new class ClassRef : Commons.TSettingsObject.ClassRef
 		{
-			public static new ClassRef Instance = new ClassRef();
+			public static ClassRef Instance = new ClassRef();
 
 			public ClassRef()
 			{

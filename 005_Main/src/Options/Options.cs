@@ -56,7 +56,7 @@ namespace Options
 		[CLSCompliantAttribute(false)]
 		public new class ClassRef : TSettingsObject.ClassRef
 		{
-			public static new ClassRef Instance = new ClassRef();
+			public static ClassRef Instance = new ClassRef();
 
 			public ClassRef()
 			{
@@ -102,7 +102,7 @@ namespace Options
 		[CLSCompliantAttribute(false)]
 		public new class ClassRef : TSettingsObject.ClassRef
 		{
-			public static new ClassRef Instance = new ClassRef();
+			public static ClassRef Instance = new ClassRef();
 
 			public ClassRef()
 			{
