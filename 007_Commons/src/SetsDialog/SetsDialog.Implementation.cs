@@ -32,9 +32,9 @@ namespace SetsDialog
 		private Button BtnActivate;
 		private TTrimmingLabel LabelProjectPath;
 		private Button BtnNewDebugRelease;
-		private static Size Size_1 = new Size(0, 0);
-		private static Point Location_1 = new Point(0, 0);
-		private static bool Scaled_1 = false;
+		private static Size KeptSize = new Size(0, 0);
+		private static Point KeptLocation = new Point(0, 0);
+		private static bool KeptSizeScaled = false;
 		
 		private string FProjectPath;
 		
@@ -55,13 +55,13 @@ namespace SetsDialog
 			InitializeComponent();
 			// The first dialog of the session opens in the middle of the screen, later ones where
 			// the last one was left.
-			if (Size_1.IsEmpty)
+			if (KeptSize.IsEmpty)
 			{
-				Size_1 = this.Size;
-				Location_1 = new Point((Screen.PrimaryScreen.WorkingArea.Width - Size_1.Width) / 2, (Screen.PrimaryScreen.WorkingArea.Height - Size_1.Height) / 2);
+				KeptSize = this.Size;
+				KeptLocation = new Point((Screen.PrimaryScreen.WorkingArea.Width - KeptSize.Width) / 2, (Screen.PrimaryScreen.WorkingArea.Height - KeptSize.Height) / 2);
 			}
-			this.Size = Size_1;
-			this.Location = Location_1;
+			this.Size = KeptSize;
+			this.Location = KeptLocation;
 			this.Load += new EventHandler(this.TSetsDialog_Load);
 			ProjectPath = AProjectPath;
 			FOTAOptions = AOTAOptions;
@@ -307,11 +307,11 @@ namespace SetsDialog
 		{
 			// The form is scaled to its font as it loads; a size kept from a dialog shown before
 			// is scaled already, so it is put back.
-			if (Scaled_1)
+			if (KeptSizeScaled)
 			{
-				this.Size = Size_1;
+				this.Size = KeptSize;
 			}
-			Scaled_1 = true;
+			KeptSizeScaled = true;
 		}
 		
 		private void BtnNewDebugRelease_Click(Object sender, EventArgs e)
@@ -435,8 +435,8 @@ namespace SetsDialog
 			{
 				// The size and position are kept in statics so the next dialog opened in this
 				// session can reuse them.
-				Size_1 = this.Size;
-				Location_1 = this.Location;
+				KeptSize = this.Size;
+				KeptLocation = this.Location;
 				CurrentSet.Free();
 				OptionsSets.Free();
 				if (components != null)
