@@ -59,7 +59,7 @@ namespace Commons
         /// </summary>
         public void StoreTo(string FileName)
         {
-            System.IO.Stream Stream = (System.IO.Stream)new System.IO.FileStream(FileName, System.IO.FileMode.Create);
+            System.IO.Stream Stream = new System.IO.FileStream(FileName, System.IO.FileMode.Create);
             try
             {
                 this.StoreTo(Stream);
@@ -76,7 +76,7 @@ namespace Commons
         /// </summary>
         public void StoreTo(System.Xml.XmlDocument Node)
         {
-            System.IO.Stream Stream = (System.IO.Stream)new System.IO.MemoryStream();
+            System.IO.Stream Stream = new System.IO.MemoryStream();
             try
             {
                 this.StoreTo(Stream);
@@ -109,7 +109,7 @@ namespace Commons
         {
             // Opened read-only; a missing file raises from the FileStream constructor before the
             // try, so nothing needs closing.
-            System.IO.Stream Stream = (System.IO.Stream)new System.IO.FileStream(FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            System.IO.Stream Stream = new System.IO.FileStream(FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             try
             {
                 return LoadFrom(Self, Stream);
@@ -135,7 +135,7 @@ namespace Commons
             System.Xml.Serialization.XmlSerializer Sy = new System.Xml.Serialization.XmlSerializer(ClassInfo(Self));
             // Reads directly from the node tree through an XmlNodeReader, avoiding a round trip
             // through text.
-            object Result = Sy.Deserialize((System.Xml.XmlReader)new System.Xml.XmlNodeReader(Node));
+            object Result = Sy.Deserialize(new System.Xml.XmlNodeReader(Node));
             ((TSettingsObject)Result).Serializer = Sy;
             return Result;
         }
@@ -147,11 +147,11 @@ namespace Commons
         public object Clone()
         {
             System.IO.MemoryStream Buffer = new System.IO.MemoryStream();
-            this.StoreTo((System.IO.Stream)(Buffer));
+            this.StoreTo(Buffer);
             Buffer.Position = 0;
             // Relies on the Serializer field set by the StoreTo call just above, which is never
             // null at this point.
-            object Result = this.Serializer.Deserialize((System.IO.Stream)Buffer);
+            object Result = this.Serializer.Deserialize(Buffer);
             Borland.Delphi.TObjectHelper.Free(Buffer);
             return Result;
         }

@@ -142,7 +142,7 @@ namespace Options
             System.Collections.Hashtable ChangedOptions = new System.Collections.Hashtable();
             foreach (ProjectOptionsSets.TProjectOption Option in OptionsSet.Values)
             {
-                DelphiLocal.OptionsHash.Add((object)(Option.Name.ToUpper()), (object)(Option.Value));
+                DelphiLocal.OptionsHash.Add(Option.Name.ToUpper(), Option.Value);
             }
 
             // Every rule is evaluated before any value is written, so one rule's result can't
@@ -153,7 +153,7 @@ namespace Options
                 {
                     // Hashtable.Add throws if two matching rules target the same option name,
                     // case-insensitively.
-                    ChangedOptions.Add((object)(ReleaseOption.Name.ToUpper()), (object)(ReleaseOption.Value));
+                    ChangedOptions.Add(ReleaseOption.Name.ToUpper(), ReleaseOption.Value);
                 }
             }
 
@@ -161,9 +161,9 @@ namespace Options
             // nothing.
             foreach (ProjectOptionsSets.TProjectOption Option in OptionsSet.Values)
             {
-                if (ChangedOptions.Contains((object)(Option.Name.ToUpper())))
+                if (ChangedOptions.Contains(Option.Name.ToUpper()))
                 {
-                    Option.Value = ChangedOptions[(object)(Option.Name.ToUpper())];
+                    Option.Value = ChangedOptions[Option.Name.ToUpper()];
                 }
             }
 
@@ -188,7 +188,7 @@ namespace Options
             }
             foreach (string Name in Result.IgnoreOptions)
             {
-                Result.HashedIgnoreOptions[(object)(Name.ToUpper())] = (object)(Name);
+                Result.HashedIgnoreOptions[Name.ToUpper()] = Name;
             }
 
             return Result;
@@ -217,9 +217,9 @@ namespace Options
             bool Result;
             object Current;
 
-            if (DelphiLocal.OptionsHash.Contains((object)(Condition.Name.ToUpper())))
+            if (DelphiLocal.OptionsHash.Contains(Condition.Name.ToUpper()))
             {
-                Current = DelphiLocal.OptionsHash[(object)(Condition.Name.ToUpper())];
+                Current = DelphiLocal.OptionsHash[Condition.Name.ToUpper()];
                 if (((Current == null) && (Condition.Value == null)))
                 {
                     Result = true;
