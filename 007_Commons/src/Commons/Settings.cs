@@ -173,43 +173,43 @@ namespace Commons
         [Borland.Delphi.TMethod(0x00000004)]
         public static string ClassName(TSettingsObject.MetaClass Self)
         {
-            return Borland.Delphi.TObjectHelper.ClassName((Borland.Delphi.TClass)Self);
+            return Borland.Delphi.TObjectHelper.ClassName(Self);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static bool ClassNameIs(TSettingsObject.MetaClass Self, [In] string Name)
         {
-            return Borland.Delphi.TObjectHelper.ClassNameIs((Borland.Delphi.TClass)Self, Name);
+            return Borland.Delphi.TObjectHelper.ClassNameIs(Self, Name);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static Borland.Delphi.TClass ClassParent(TSettingsObject.MetaClass Self)
         {
-            return Borland.Delphi.TObjectHelper.ClassParent((Borland.Delphi.TClass)Self);
+            return Borland.Delphi.TObjectHelper.ClassParent(Self);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static Type ClassInfo(TSettingsObject.MetaClass Self)
         {
-            return Borland.Delphi.TObjectHelper.ClassInfo((Borland.Delphi.TClass)Self);
+            return Borland.Delphi.TObjectHelper.ClassInfo(Self);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static bool InheritsFrom(TSettingsObject.MetaClass Self, Borland.Delphi.TClass AClass)
         {
-            return Borland.Delphi.TObjectHelper.InheritsFrom((Borland.Delphi.TClass)Self, AClass);
+            return Borland.Delphi.TObjectHelper.InheritsFrom(Self, AClass);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static System.Reflection.MemberInfo MethodAddress(TSettingsObject.MetaClass Self, [In] string AName)
         {
-            return Borland.Delphi.TObjectHelper.MethodAddress((Borland.Delphi.TClass)Self, AName);
+            return Borland.Delphi.TObjectHelper.MethodAddress(Self, AName);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static string MethodName(TSettingsObject.MetaClass Self, System.Reflection.MemberInfo ACode)
         {
-            return Borland.Delphi.TObjectHelper.MethodName((Borland.Delphi.TClass)Self, ACode);
+            return Borland.Delphi.TObjectHelper.MethodName(Self, ACode);
         }
         
         public object FieldAddress([In] string AName)

@@ -44,43 +44,43 @@ namespace Options
         [Borland.Delphi.TMethod(0x00000004)]
         public static string ClassName(TReleaseProjectOption.MetaClass Self)
         {
-            return Borland.Delphi.TObjectHelper.ClassName((Borland.Delphi.TClass)Self);
+            return Borland.Delphi.TObjectHelper.ClassName(Self);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static bool ClassNameIs(TReleaseProjectOption.MetaClass Self, [In] string Name)
         {
-            return Borland.Delphi.TObjectHelper.ClassNameIs((Borland.Delphi.TClass)Self, Name);
+            return Borland.Delphi.TObjectHelper.ClassNameIs(Self, Name);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static Borland.Delphi.TClass ClassParent(TReleaseProjectOption.MetaClass Self)
         {
-            return Borland.Delphi.TObjectHelper.ClassParent((Borland.Delphi.TClass)Self);
+            return Borland.Delphi.TObjectHelper.ClassParent(Self);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static Type ClassInfo(TReleaseProjectOption.MetaClass Self)
         {
-            return Borland.Delphi.TObjectHelper.ClassInfo((Borland.Delphi.TClass)Self);
+            return Borland.Delphi.TObjectHelper.ClassInfo(Self);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static bool InheritsFrom(TReleaseProjectOption.MetaClass Self, Borland.Delphi.TClass AClass)
         {
-            return Borland.Delphi.TObjectHelper.InheritsFrom((Borland.Delphi.TClass)Self, AClass);
+            return Borland.Delphi.TObjectHelper.InheritsFrom(Self, AClass);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static System.Reflection.MemberInfo MethodAddress(TReleaseProjectOption.MetaClass Self, [In] string AName)
         {
-            return Borland.Delphi.TObjectHelper.MethodAddress((Borland.Delphi.TClass)Self, AName);
+            return Borland.Delphi.TObjectHelper.MethodAddress(Self, AName);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static string MethodName(TReleaseProjectOption.MetaClass Self, System.Reflection.MemberInfo ACode)
         {
-            return Borland.Delphi.TObjectHelper.MethodName((Borland.Delphi.TClass)Self, ACode);
+            return Borland.Delphi.TObjectHelper.MethodName(Self, ACode);
         }
 
         public object FieldAddress([In] string AName)

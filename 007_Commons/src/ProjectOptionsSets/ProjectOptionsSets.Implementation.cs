@@ -40,43 +40,43 @@ namespace ProjectOptionsSets
         [Borland.Delphi.TMethod(0x00000004)]
         public static string ClassName(TProjectOption.MetaClass Self)
         {
-            return Borland.Delphi.TObjectHelper.ClassName((Borland.Delphi.TClass)Self);
+            return Borland.Delphi.TObjectHelper.ClassName(Self);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static bool ClassNameIs(TProjectOption.MetaClass Self, [In] string Name)
         {
-            return Borland.Delphi.TObjectHelper.ClassNameIs((Borland.Delphi.TClass)Self, Name);
+            return Borland.Delphi.TObjectHelper.ClassNameIs(Self, Name);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static Borland.Delphi.TClass ClassParent(TProjectOption.MetaClass Self)
         {
-            return Borland.Delphi.TObjectHelper.ClassParent((Borland.Delphi.TClass)Self);
+            return Borland.Delphi.TObjectHelper.ClassParent(Self);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static Type ClassInfo(TProjectOption.MetaClass Self)
         {
-            return Borland.Delphi.TObjectHelper.ClassInfo((Borland.Delphi.TClass)Self);
+            return Borland.Delphi.TObjectHelper.ClassInfo(Self);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static bool InheritsFrom(TProjectOption.MetaClass Self, Borland.Delphi.TClass AClass)
         {
-            return Borland.Delphi.TObjectHelper.InheritsFrom((Borland.Delphi.TClass)Self, AClass);
+            return Borland.Delphi.TObjectHelper.InheritsFrom(Self, AClass);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static System.Reflection.MemberInfo MethodAddress(TProjectOption.MetaClass Self, [In] string AName)
         {
-            return Borland.Delphi.TObjectHelper.MethodAddress((Borland.Delphi.TClass)Self, AName);
+            return Borland.Delphi.TObjectHelper.MethodAddress(Self, AName);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static string MethodName(TProjectOption.MetaClass Self, System.Reflection.MemberInfo ACode)
         {
-            return Borland.Delphi.TObjectHelper.MethodName((Borland.Delphi.TClass)Self, ACode);
+            return Borland.Delphi.TObjectHelper.MethodName(Self, ACode);
         }
         
         public object FieldAddress([In] string AName)
@@ -161,43 +161,43 @@ namespace ProjectOptionsSets
         [Borland.Delphi.TMethod(0x00000004)]
         public static string ClassName(TProjectOptionsSet.MetaClass Self)
         {
-            return Borland.Delphi.TObjectHelper.ClassName((Borland.Delphi.TClass)Self);
+            return Borland.Delphi.TObjectHelper.ClassName(Self);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static bool ClassNameIs(TProjectOptionsSet.MetaClass Self, [In] string Name)
         {
-            return Borland.Delphi.TObjectHelper.ClassNameIs((Borland.Delphi.TClass)Self, Name);
+            return Borland.Delphi.TObjectHelper.ClassNameIs(Self, Name);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static Borland.Delphi.TClass ClassParent(TProjectOptionsSet.MetaClass Self)
         {
-            return Borland.Delphi.TObjectHelper.ClassParent((Borland.Delphi.TClass)Self);
+            return Borland.Delphi.TObjectHelper.ClassParent(Self);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static Type ClassInfo(TProjectOptionsSet.MetaClass Self)
         {
-            return Borland.Delphi.TObjectHelper.ClassInfo((Borland.Delphi.TClass)Self);
+            return Borland.Delphi.TObjectHelper.ClassInfo(Self);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static bool InheritsFrom(TProjectOptionsSet.MetaClass Self, Borland.Delphi.TClass AClass)
         {
-            return Borland.Delphi.TObjectHelper.InheritsFrom((Borland.Delphi.TClass)Self, AClass);
+            return Borland.Delphi.TObjectHelper.InheritsFrom(Self, AClass);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static System.Reflection.MemberInfo MethodAddress(TProjectOptionsSet.MetaClass Self, [In] string AName)
         {
-            return Borland.Delphi.TObjectHelper.MethodAddress((Borland.Delphi.TClass)Self, AName);
+            return Borland.Delphi.TObjectHelper.MethodAddress(Self, AName);
         }
         
         [Borland.Delphi.TMethod(0x00000004)]
         public static string MethodName(TProjectOptionsSet.MetaClass Self, System.Reflection.MemberInfo ACode)
         {
-            return Borland.Delphi.TObjectHelper.MethodName((Borland.Delphi.TClass)Self, ACode);
+            return Borland.Delphi.TObjectHelper.MethodName(Self, ACode);
         }
         
         public object FieldAddress([In] string AName)
