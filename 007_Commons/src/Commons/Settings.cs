@@ -98,9 +98,9 @@ namespace Commons
         [Borland.Delphi.TMethod(0x00000004)]
         public static object LoadFrom(TSettingsObject.MetaClass Self, System.IO.Stream Stream)
         {
-            System.Xml.Serialization.XmlSerializer Sy = new System.Xml.Serialization.XmlSerializer(ClassInfo(Self));
-            object Result = Sy.Deserialize(Stream);
-            ((TSettingsObject)Result).Serializer = Sy;
+            System.Xml.Serialization.XmlSerializer ClassSerializer = new System.Xml.Serialization.XmlSerializer(ClassInfo(Self));
+            object Result = ClassSerializer.Deserialize(Stream);
+            ((TSettingsObject)Result).Serializer = ClassSerializer;
             return Result;
         }
 
@@ -132,11 +132,11 @@ namespace Commons
         [Borland.Delphi.TMethod(0x00000004)]
         public static object LoadFrom(TSettingsObject.MetaClass Self, System.Xml.XmlNode Node)
         {
-            System.Xml.Serialization.XmlSerializer Sy = new System.Xml.Serialization.XmlSerializer(ClassInfo(Self));
+            System.Xml.Serialization.XmlSerializer ClassSerializer = new System.Xml.Serialization.XmlSerializer(ClassInfo(Self));
             // Reads directly from the node tree through an XmlNodeReader, avoiding a round trip
             // through text.
-            object Result = Sy.Deserialize(new System.Xml.XmlNodeReader(Node));
-            ((TSettingsObject)Result).Serializer = Sy;
+            object Result = ClassSerializer.Deserialize(new System.Xml.XmlNodeReader(Node));
+            ((TSettingsObject)Result).Serializer = ClassSerializer;
             return Result;
         }
         
