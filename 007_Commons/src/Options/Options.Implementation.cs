@@ -135,21 +135,21 @@ namespace Options
         /// </summary>
         public void ModifyAsRelease(ProjectOptionsSets.TProjectOptionsSet OptionsSet)
         {
-            TModifyAsReleaseFrame DelphiLocal;
+            TModifyAsReleaseFrame Frame;
             // Keys are upper-cased names so lookups ignore case; two options whose names differ
             // only by case make Add throw.
-            DelphiLocal.OptionsHash = new System.Collections.Hashtable();
+            Frame.OptionsHash = new System.Collections.Hashtable();
             System.Collections.Hashtable ChangedOptions = new System.Collections.Hashtable();
             foreach (ProjectOptionsSets.TProjectOption Option in OptionsSet.Values)
             {
-                DelphiLocal.OptionsHash.Add(Option.Name.ToUpper(), Option.Value);
+                Frame.OptionsHash.Add(Option.Name.ToUpper(), Option.Value);
             }
 
             // Every rule is evaluated before any value is written, so one rule's result can't
             // affect another rule's conditions.
             foreach (TReleaseProjectOption ReleaseOption in this.ReleaseValues)
             {
-                if (ConditionsMatch(ref DelphiLocal, ReleaseOption.Conditions))
+                if (ConditionsMatch(ref Frame, ReleaseOption.Conditions))
                 {
                     // Hashtable.Add throws if two matching rules target the same option name,
                     // case-insensitively.
@@ -167,7 +167,7 @@ namespace Options
                 }
             }
 
-            DelphiLocal.OptionsHash.Clear();
+            Frame.OptionsHash.Clear();
             ChangedOptions.Clear();
         }
 
@@ -212,14 +212,14 @@ namespace Options
         /// A condition matches when the option exists, both values are null, or both are non-null
         /// and their text is equal ignoring case, e.g. "True" matches "TRUE".
         /// </summary>
-        private static bool ConditionMatch(ref TModifyAsReleaseFrame DelphiLocal, ProjectOptionsSets.TProjectOption Condition)
+        private static bool ConditionMatch(ref TModifyAsReleaseFrame Frame, ProjectOptionsSets.TProjectOption Condition)
         {
             bool Result;
             object Current;
 
-            if (DelphiLocal.OptionsHash.Contains(Condition.Name.ToUpper()))
+            if (Frame.OptionsHash.Contains(Condition.Name.ToUpper()))
             {
-                Current = DelphiLocal.OptionsHash[Condition.Name.ToUpper()];
+                Current = Frame.OptionsHash[Condition.Name.ToUpper()];
                 if (((Current == null) && (Condition.Value == null)))
                 {
                     Result = true;
@@ -247,14 +247,14 @@ namespace Options
         /// Logical AND over all conditions, stopping at the first failure; the result starts true
         /// so an empty list matches.
         /// </summary>
-        private static bool ConditionsMatch(ref TModifyAsReleaseFrame DelphiLocal, System.Collections.ArrayList Conditions)
+        private static bool ConditionsMatch(ref TModifyAsReleaseFrame Frame, System.Collections.ArrayList Conditions)
         {
             bool Result;
             int Ix;
             Result = true;
             for (Ix = 0; Ix <= Conditions.Count - 1; Ix++)
             {
-                Result = ConditionMatch(ref DelphiLocal, (ProjectOptionsSets.TProjectOption)(Conditions[Ix]));
+                Result = ConditionMatch(ref Frame, (ProjectOptionsSets.TProjectOption)(Conditions[Ix]));
                 if (!Result)
                 {
                     break;
