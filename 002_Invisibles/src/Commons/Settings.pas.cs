@@ -22,9 +22,6 @@ namespace Commons
 			Serializer.Serialize(Stream, this);
 		}
 
-		// end.
-		//~ Procedure TSettingsObject.StoreTo
-
 		public void StoreTo(string FileName)
 		{ 
 			Stream StoreStream;
@@ -40,9 +37,6 @@ namespace Commons
 				StoreStream.Dispose();
 			}
 		}
-
-		// end.
-		//~ Procedure TSettingsObject.StoreTo
 
 		public void StoreTo(XmlDocument Node)
 		{ 
@@ -62,7 +56,6 @@ namespace Commons
 				MemStream.Dispose();
 			}
 		}
-		//~ Function TSettingsObject.LoadFrom
 
 		public static object LoadFrom(System.Type Self, System.IO.Stream Stream)
 		{
@@ -73,9 +66,6 @@ namespace Commons
 			((TSettingsObject)(Result)).Serializer = ASerializer;
 			return Result;
 		}
-
-		// end.
-		//~ Function TSettingsObject.LoadFrom
 
 		public static object LoadFrom(System.Type Self, string FileName)
 		{
@@ -96,9 +86,6 @@ namespace Commons
 			return Result;
 		}
 
-		// end.
-		//~ Function TSettingsObject.LoadFrom
-
 		public static object LoadFrom(System.Type Self, XmlDocument Node)
 		{
 			object Result;
@@ -106,9 +93,6 @@ namespace Commons
 			Result = LoadFrom(Self, (XmlNode)(Node));
 			return Result;
 		}
-
-		// end.
-		//~ Function TSettingsObject.LoadFrom
 
 		public static object LoadFrom(System.Type Self, XmlNode Node)
 		{
@@ -119,7 +103,6 @@ namespace Commons
 			((TSettingsObject)(Result)).Serializer = ASerializer;
 			return Result;
 		}
-		//~ Function TSettingsObject.Clone
 
 		public object Clone()
 		{
@@ -135,14 +118,8 @@ namespace Commons
 			return Result;
 		}
 
-		// end.
-		//~ Constructor TSettingsObject.Create
-
 		public TSettingsObject() : base()
 		{
 		}
-
-		// end.
 	}
 }
-// end.

@@ -16,7 +16,6 @@ namespace Invisibles
 		internal bool FSimpleMessageBox;
 		internal bool FExitOnError;
 		internal UnhandledExceptionEventHandler FOnError;
-		//~ Procedure TExceptionHandler.ThreadExceptionHandler
 
 		internal void ThreadExceptionHandler(Object sender, System.Threading.ThreadExceptionEventArgs e)
 		{
@@ -52,9 +51,6 @@ namespace Invisibles
 			};
 		}
 
-		// end.
-		//~ Procedure TExceptionHandler.UnhandledExceptionHandler
-
 		internal void UnhandledExceptionHandler(Object sender, UnhandledExceptionEventArgs e)
 		{
 			TDefaultErrorDialog Dialog;
@@ -84,9 +80,6 @@ namespace Invisibles
 			};
 		}
 
-		// end.
-		//~ Constructor TExceptionHandler.Create
-
 		public TExceptionHandler() : base()
 		{
 			// Simple message box is the default until the property is set.
@@ -98,7 +91,6 @@ namespace Invisibles
 			System.Windows.Forms.Application.ThreadException += (new System.Threading.ThreadExceptionEventHandler(this.ThreadExceptionHandler));
 		}
 
-		// end.
 		[System.ComponentModel.Browsable(true)]
 		[System.ComponentModel.Category("Behavior")]
 		[System.ComponentModel.Description("Determines if a simple message box is sufficient.")]
@@ -117,7 +109,6 @@ namespace Invisibles
 			} // end setter
 		}
 
-		// end.
 		[System.ComponentModel.Browsable(true)]
 		[System.ComponentModel.Category("Behavior")]
 		[System.ComponentModel.Description("Exit application on error.")]
@@ -159,6 +150,4 @@ namespace Invisibles
 			} // end event remove
 		} // end event OnError
 	}
-
-	// end.
 }

@@ -16,7 +16,6 @@ namespace Options
 		public int ErrorN;
 		public bool Begin;
 		public bool End;
-		//~ Function TApplicationSts.Load
 
 		public static TApplicationSts Load(System.Type Self)
 		{
@@ -32,15 +31,11 @@ namespace Options
 			}
 			return Result;
 		}
-		//~ Procedure TApplicationSts.Store
 
 		public void Store()
 		{
 			this.StoreTo(String.Concat(String.Concat(System.Windows.Forms.Application.LocalUserAppDataPath, System.IO.Path.DirectorySeparatorChar.ToString()), System.Windows.Forms.Application.ProductName + ".xml"));
 		}
-
-		// end.
-		//~ Constructor TApplicationSts.Create
 
 		public TApplicationSts() : base()
 		{
@@ -48,10 +43,7 @@ namespace Options
 			this.MainFormSize.Width = 530;
 			this.MainFormSize.Height = 500;
 		}
-
-		// end.
 	}
-	// end.
 
 	[Borland.Delphi.TUnitNameAttribute("Options")]
 	public class TOptions : TSettingsObject
@@ -60,7 +52,6 @@ namespace Options
 		/// Stored next to the executable, as its path with the extension changed to .xml.
 		/// </summary>
 		public string TypeListPath;
-		//~ Function TOptions.Load
 
 		public static TOptions Load(System.Type Self)
 		{
@@ -77,20 +68,14 @@ namespace Options
 			}
 			return Result;
 		}
-		//~ Procedure TOptions.Store
 
 		public void Store()
 		{
 			this.StoreTo(Path.ChangeExtension(System.Windows.Forms.Application.ExecutablePath, ".xml"));
 		}
 
-		//~ Constructor TOptions.Create
-
 		public TOptions() : base()
 		{
 		}
 	}
-
-	// end.
 }
-// end.

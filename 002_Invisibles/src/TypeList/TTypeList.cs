@@ -5,8 +5,6 @@ using System.Xml.Serialization;
 using Borland.Delphi;
 using Commons;
 
-//~ Unit TypeList
-
 namespace TypeList
 {
 	/// <summary>
@@ -52,7 +50,6 @@ namespace TypeList
 				};
 			};
 		}
-		//~ Function TTypeList.Load
 
 		public static TTypeList Load(System.Type Self, string Path)
 		{ 
@@ -77,17 +74,11 @@ namespace TypeList
 			return Result;
 		}
 
-		// end.
-		//~ Constructor TTypeList.Create
-
 		public TTypeList() : base()
 		{
 			KnownTypeHash = new System.Collections.Hashtable();
 			KnownTypes = new System.Collections.ArrayList();
 		}
-
-		// end.
-		//~ Procedure TTypeList.Dispose
 
 		public virtual void Dispose()
 		{
@@ -99,6 +90,4 @@ namespace TypeList
 			};
 		}
 	}
-
-	// end.
 }

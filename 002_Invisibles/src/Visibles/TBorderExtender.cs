@@ -27,8 +27,6 @@ namespace Visibles
 		/// </summary>
 		internal System.Collections.Hashtable Parents;
 
-		//~ Procedure TBorderExtender.PaintHandler
-
 		internal void PaintHandler(Object Sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			System.Windows.Forms.Control C;
@@ -41,9 +39,6 @@ namespace Visibles
 				System.Windows.Forms.ControlPaint.DrawBorder3D(e.Graphics, C.ClientRectangle, B3);
 			};
 		}
-
-		// end.
-		//~ Procedure TBorderExtender.ParentPaintHandler
 
 		internal void ParentPaintHandler(Object Sender, System.Windows.Forms.PaintEventArgs e)
 		{
@@ -89,24 +84,15 @@ namespace Visibles
 			};
 		}
 
-		// end.
-		//~ Procedure TBorderExtender.ParentResizeHandler
-
 		internal void ParentResizeHandler(Object Sender, EventArgs e)
 		{
 			((System.Windows.Forms.Control)(Sender)).Invalidate();
 		}
 
-		// end.
-		//~ Procedure TBorderExtender.ResizeHandler
-
 		internal void ResizeHandler(Object Sender, EventArgs e)
 		{
 			((System.Windows.Forms.Control)(Sender)).Invalidate();
 		}
-
-		// end.
-		//~ Procedure TBorderExtender.DockChangedHandler
 
 		internal void DockChangedHandler(Object Sender, EventArgs e)
 		{
@@ -121,9 +107,6 @@ namespace Visibles
 			// value.
 			SetBorder3DStyle(Sender, GetBorder3DStyle(Sender));
 		}
-
-		// end.
-		//~ Procedure TBorderExtender.ParentChangedHandler
 
 		internal void ParentChangedHandler(Object Sender, EventArgs e)
 		{
@@ -178,9 +161,6 @@ namespace Visibles
 			};
 		}
 
-		// end.
-		//~ Procedure TBorderExtender.Dispose
-
 		protected override void Dispose(bool disposing)
 		{
 			Control C;
@@ -205,17 +185,11 @@ namespace Visibles
 			base.Dispose(disposing);
 		}
 
-		// end.
-		//~ Constructor TBorderExtender.Create
-
 		public TBorderExtender() : base()
 		{
 			FBorder3DStyle = new System.Collections.Hashtable();
 			Parents = new System.Collections.Hashtable();
 		}
-
-		// end.
-		//~ Function TBorderExtender.TweakColor
 
 		public System.Drawing.Color TweakColor(System.Drawing.Color Color, int Delta)
 		{
@@ -225,17 +199,12 @@ namespace Visibles
 			return AResult;
 		}
 
-		//~ Function TBorderExtender.TweakColor
-
 		public System.Drawing.Color TweakColor(System.Drawing.Color Color, int RDelta, int GDelta, int BDelta)
 		{
 			System.Drawing.Color AResult;
 			AResult = System.Drawing.Color.FromArgb(Color.A, System.Math.Max(System.Math.Min(Color.R + RDelta, 255), 0), System.Math.Max(System.Math.Min(Color.G + GDelta, 255), 0), System.Math.Max(System.Math.Min(Color.B + BDelta, 255), 0));
 			return AResult;
 		}
-
-		// end.
-		//~ Function TBorderExtender.CanExtend
 
 		public bool CanExtend(Object Extendee)
 		{
@@ -244,9 +213,6 @@ namespace Visibles
 			Result = ((Extendee is System.Windows.Forms.Control) && (!(Extendee is System.Windows.Forms.Form)) && !(Extendee is TBorderExtender));
 			return Result;
 		}
-
-		// end.
-		//~ Function TBorderExtender.GetBorder3DStyle
 
 		[System.ComponentModel.Category("Appearance")]
 		[System.ComponentModel.Description("Controls what type of border is designed aroud the control (requires BorderStyle at None)")]
@@ -266,9 +232,6 @@ namespace Visibles
 			};
 			return Result;
 		}
-
-		// end.
-		//~ Procedure TBorderExtender.SetBorder3DStyle
 
 		public void SetBorder3DStyle(Object Ctl, System.Windows.Forms.Border3DStyle Value)
 		{
@@ -382,6 +345,4 @@ namespace Visibles
 			C.Invalidate();
 		}
 	}
-
-	// end.
 }
