@@ -12,7 +12,7 @@ namespace Invisibles
 	{
 		internal System.Windows.Forms.Button ContinueBtn;
 		private System.Windows.Forms.Button CloseBtn;
-		private System.Windows.Forms.Panel ContentPanel;
+		private System.Windows.Forms.Panel SeparatorPanel;
 		private System.Windows.Forms.Button CopyBtn;
 		private System.Windows.Forms.Panel TopPanel;
 		private System.Windows.Forms.Panel CenterPanel;
@@ -31,7 +31,7 @@ namespace Invisibles
 		private void InitializeComponent() 
 		{
 			this.BottomPanel = new System.Windows.Forms.Panel();
-			this.ContentPanel = new System.Windows.Forms.Panel();
+			this.SeparatorPanel = new System.Windows.Forms.Panel();
 			this.CloseBtn = new System.Windows.Forms.Button();
 			this.ContinueBtn = new System.Windows.Forms.Button();
 			this.CopyBtn = new System.Windows.Forms.Button();
@@ -48,7 +48,7 @@ namespace Invisibles
 			// 
 			// BottomPanel
 			// 
-			this.BottomPanel.Controls.Add(this.ContentPanel);
+			this.BottomPanel.Controls.Add(this.SeparatorPanel);
 			this.BottomPanel.Controls.Add(this.CloseBtn);
 			this.BottomPanel.Controls.Add(this.ContinueBtn);
 			this.BottomPanel.Controls.Add(this.CopyBtn);
@@ -58,14 +58,14 @@ namespace Invisibles
 			this.BottomPanel.Size = new System.Drawing.Size(468, 46);
 			this.BottomPanel.TabIndex = 1;
 			// 
-			// ContentPanel
+			// SeparatorPanel
 			// 
-			this.ContentPanel.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right));
-			this.ContentPanel.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
-			this.ContentPanel.Location = new System.Drawing.Point(0, 0);
-			this.ContentPanel.Name = "ContentPanel";
-			this.ContentPanel.Size = new System.Drawing.Size(468, 4);
-			this.ContentPanel.TabIndex = 3;
+			this.SeparatorPanel.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | (System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right));
+			this.SeparatorPanel.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
+			this.SeparatorPanel.Location = new System.Drawing.Point(0, 0);
+			this.SeparatorPanel.Name = "SeparatorPanel";
+			this.SeparatorPanel.Size = new System.Drawing.Size(468, 4);
+			this.SeparatorPanel.TabIndex = 3;
 			// 
 			// CloseBtn
 			// 
