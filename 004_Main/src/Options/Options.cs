@@ -61,7 +61,6 @@ namespace Options
 		public ArrayList KnownTypes;
 		public ArrayList KnownNamespaces;
 
-		// implements function Options.TOptions.Load
 		internal static TOptions Load()
 		{
 			// The settings file sits beside the executable with the same name and an .xml
@@ -69,13 +68,11 @@ namespace Options
 			return (TOptions) Commons.TSettingsObject.LoadFrom(typeof(TOptions), System.IO.Path.ChangeExtension(System.Windows.Forms.Application.ExecutablePath, ".xml")); 
 		}
 
-		// implements procedure Options.TOptions.Store
 		internal void Store()
 		{
 			this.StoreTo(System.IO.Path.ChangeExtension(System.Windows.Forms.Application.ExecutablePath, ".xml"));
 		}
 
-		// implements procedure Options.TOptions.SetKnownType
 		public void SetKnownType(String NETName, String DelphiName, Boolean Exclude)
 		{
 			Int32 Index;
@@ -115,7 +112,6 @@ namespace Options
 			}
 		}
 
-		// implements procedure Options.TOptions.SetKnownNamespace
 		public void SetKnownNamespace(String Name, String Prefix, Boolean Exclude)
 		{
 			Int32 Index;
@@ -153,7 +149,6 @@ namespace Options
 			}
 		}
 
-		// implements function Options.TOptions.GetHashedKnownTypes
 		public System.Collections.Hashtable GetHashedKnownTypes()
 		{
 			System.Int32 y;
@@ -177,7 +172,6 @@ namespace Options
 			return Result;
 		}
 
-		// implements function Options.TOptions.GetHashedKnownNamespaces
 		public System.Collections.Hashtable GetHashedKnownNamespaces()
 		{
 			System.Int32 y;
